@@ -1,0 +1,187 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.SceneManagement;
+using AudioManagement;
+using System.Collections;
+
+/// <summary>
+/// Panel indices used by SetInactive: 0 main, 1 play, 2 options, 3 credits; other values do
+/// nothing.
+/// </summary>
+public class MenuManager : MonoBehaviour
+{
+    public Animator[] main, play, options, credits;
+    public GameObject mainP, playP, optionsP, creditsP;
+    public Dropdown diff;
+    public Slider musicS, SfxS;
+    public Toggle musicT, SfxT;
+    public Image whiteFade;
+    public float fadeMult = 1;
+
+    void Awake()
+    {
+        playP.SetActive(false);
+        optionsP.SetActive(false);
+        creditsP.SetActive(false);
+
+        // Setting slider and toggle values here may fire their change events, which call SetVolume
+        // and ToggleMute with the value just read.
+        musicS.value = AudioManager.GetBusVolume("Music");
+        musicT.isOn = AudioManager.isBusMuted("Music");
+        SfxS.value = AudioManager.GetBusVolume("SFX");
+        SfxT.isOn = AudioManager.isBusMuted("SFX");
+    }
+
+    /// <summary>
+    /// Pushes the restored toggle state back to the audio buses without saving (false), after Awake
+    /// has filled the controls.
+    /// </summary>
+    void Start() {
+        if (SfxT.isOn) {
+            AudioManager.MuteBus("SFX", false);
+        } else {
+            AudioManager.UnmuteBus("SFX", false);
+        }
+        if (musicT.isOn) {
+            AudioManager.MuteBus("Music", false);
+        } else {
+            AudioManager.UnmuteBus("Music", false);
+        }
+
+        StartCoroutine(FadeIn());
+    }
+
+    public void FadeMainOut() {
+        StartCoroutine(SetInactive(0));
+        for (int i = 0; i < main.Length; i++) {
+            main[i].Play("Out");
+        }
+    }
+
+    public void FadeMainIn() {
+        mainP.SetActive(true);
+        for (int i = 0; i < main.Length; i++) {
+            main[i].Play("In");
+        }
+    }
+
+    public void FadePlayOut() {
+        StartCoroutine(SetInactive(1));
+        for (int i = 0; i < play.Length; i++) {
+            play[i].Play("Out");
+        }
+    }
+
+    public void FadePlayIn() {
+        playP.SetActive(true);
+        for (int i = 0; i < play.Length; i++) {
+            play[i].Play("In");
+        }
+    }
+
+    public void FadeOptionsOut() {
+        StartCoroutine(SetInactive(2));
+        for (int i = 0; i < options.Length; i++) {
+            options[i].Play("Out");
+        }
+    }
+
+    public void FadeOptionsIn() {
+        optionsP.SetActive(true);
+        for (int i = 0; i < options.Length; i++) {
+            options[i].Play("In");
+        }
+    }
+
+    public void FadeCreditsOut() {
+        StartCoroutine(SetInactive(3));
+        for (int i = 0; i < credits.Length; i++) {
+            credits[i].Play("Out");
+        }
+    }
+
+    public void FadeCreditsIn() {
+        creditsP.SetActive(true);
+        for (int i = 0; i < credits.Length; i++) {
+            credits[i].Play("In");
+        }
+    }
+
+    public void SetDifficulty() {
+        // Dropdown indices must stay in this order; an index above 2 leaves the difficulty
+        // unchanged.
+        if (diff.value == 0) {
+            GlobalVars.difficulty = GlobalVars.Difficulty.Easy;
+        } else if (diff.value == 1) {
+            GlobalVars.difficulty = GlobalVars.Difficulty.Hard;
+        } else if (diff.value == 2) {
+            GlobalVars.difficulty = GlobalVars.Difficulty.AxietyRush;
+        }
+    }
+
+    public void PlayStage(string name) {
+        StartCoroutine(FadeOut(name));
+    }
+
+    IEnumerator SetInactive(int i) {
+        // The 0.25 s delay lets the "Out" animations play before the panel is disabled; if the
+        // matching "In" runs within that window, this coroutine still hides the panel afterwards.
+        yield return new WaitForSeconds(0.25f);
+        if (i == 0) {
+            mainP.SetActive(false);
+        } else if (i == 1) {
+            playP.SetActive(false);
+        } else if (i == 2) {
+            optionsP.SetActive(false);
+        } else if (i == 3) {
+            creditsP.SetActive(false);
+        }
+    }
+
+    public IEnumerator FadeIn() {
+        while (whiteFade.color.a > 0) {
+            float t = whiteFade.color.a;
+            // Alpha drops by fadeMult per second of frame time, so with fadeMult 1 the fade lasts
+            // about one second; alpha may end slightly below zero.
+            t -= fadeMult * Time.deltaTime;
+            whiteFade.color = new Color(1, 1, 1, t);
+            yield return new WaitForSeconds(0.01f);
+        }
+
+        // The hidden overlay is disabled so it stops covering the menu; FadeOut re-enables it.
+        whiteFade.gameObject.SetActive(false);
+    }
+
+    public IEnumerator FadeOut(string name) {
+        whiteFade.gameObject.SetActive(true);
+        while (whiteFade.color.a < 1) {
+            float t = whiteFade.color.a;
+            t += fadeMult * Time.deltaTime;
+            whiteFade.color = new Color(1, 1, 1, t);
+            yield return new WaitForSeconds(0.01f);
+        }
+
+        // The scene loads only once the overlay is fully white, so the switch is hidden.
+        SceneManager.LoadScene(name);
+    }
+
+    public void ToggleMute(string bus) {
+        if (AudioManager.isBusMuted(bus)) {
+            AudioManager.UnmuteBus(bus, true);
+        } else {
+            AudioManager.MuteBus(bus, true);
+        }
+    }
+
+    public void SetVolume(string bus) {
+        if (bus == "Music") {
+            AudioManager.ChangeBusVolume(bus, musicS.value, true);
+        } else {
+            AudioManager.ChangeBusVolume(bus, SfxS.value, true);
+        }
+    }
+
+    public void Quit() {
+        Application.Quit();
+    }
+}
