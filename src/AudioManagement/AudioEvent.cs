@@ -443,4 +443,51 @@ namespace AudioManagement
         public int tempInt;
         public List<string> groupNames = new List<string>();
     }
+
+    /// <summary>
+    /// One step of a sound event. Its eventType decides which of the fields below RunEvent reads.
+    /// </summary>
+	[System.Serializable]
+	public class AudioEventPart
+    {
+        public enum EventType
+        {
+            Action,
+            Conditional,
+            Wait,
+            LoopStart,
+            LoopEnd
+        }
+        public enum Conditional
+        {
+            None,
+            AudioEnum,
+            BoolTrue,
+            BoolFalse,
+            FloatGreaterThan,
+            FloatLessThan,
+            FloatBetween,
+            FloatBetweenOrEqual,
+            FloatEqualTo,
+            LoopAmountReached,
+            EveryNumberOfLoops
+        }
+        public EventType eventType;
+        public List<AudioEventAction> actions = new List<AudioEventAction>();
+        public Conditional conditional;
+        public AudioEnum aEnum;
+        public string stateName;
+        public AudioBool aBool;
+        public AudioFloat aFloat;
+        /// <summary>
+        /// The compared value, the wait in seconds, or the loop count; secondaryValue is the upper
+        /// bound, the longest random wait, or the loop counter.
+        /// </summary>
+        public float value;
+        public float secondaryValue;
+        public bool waitForSoundFinish;
+        public bool randomWait;
+        public bool endLoopCondition;
+        public int preLoop;
+    }
 }
