@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -72,10 +73,24 @@ namespace UnityEngine
         {
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = this;
+            Serialized(c);
             components.Add(c);
             Host.Added(c);
             return c;
         }
+        /// <summary>As after a scene load: serialized strings, arrays and lists of a script are empty, not null.</summary>
+        static void Serialized(Component c)
+        {
+            for (Type t = c.GetType(); t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.GetValue(c) != null || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
+                    if (f.FieldType == typeof(string)) f.SetValue(c, string.Empty);
+                    else if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                    else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
+                }
+        }
+
         public T GetComponent<T>() { return components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault(); }
         public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
         public T[] GetComponentsInChildren<T>()
