@@ -234,10 +234,10 @@ public class GameManager : MonoBehaviour
         {
             //get our new Message
             messageText.text = NewMessage();
-        }
 
-        //set click to true
-        canClick = true;
+            //set click to true
+            canClick = true;
+        }
     }
 
     public string NewMessage()
@@ -426,6 +426,7 @@ public class GameManager : MonoBehaviour
 
             //increment our anxiety
             Anxiety++;
+            meter.SetAnxiety(Anxiety);
         }
 
         //if we hit 100 then calculate the loss

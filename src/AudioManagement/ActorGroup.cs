@@ -122,7 +122,10 @@ namespace AudioManagement
             {
                 foreach (LineGroup l in lines)
                 {
-                    groupedLines.Add(l.position, l);
+                    if (l.type == LineGroup.groupType.group)
+                    {
+                        groupedLines.Add(l.position, l);
+                    }
                 }
                 foreach (KeyValuePair<int, LineSingle> l in singleLines)
                 {

@@ -575,13 +575,15 @@ namespace AudioManagement
 							MasterVolume = PlayerPrefs.GetFloat (volumePref);
 						}
 					}
-					// Buses are registered before any group initialises, so the groups can look up
-					// their bus. Dictionary.Add throws if two buses share a name.
+					// Buses and their per-bus lists are registered before any group initialises, so
+					// the groups can look up their bus. Dictionary.Add throws if two buses share a name.
 					foreach (Bus i in Busses) {
 						if (i.busName == "_None") {
 							Debug.LogError ("Can't use bus name '_None'");
 						} else {
 							busses.Add (i.busName, i);
+							playingSounds.Add (i.busName, new List<AudioGroup> ());
+							actorBusses.Add (i.busName, new List<ActorGroup> ());
 							i.manager = this;
 							i.FindSend ();
 						}
@@ -640,13 +642,10 @@ namespace AudioManagement
 							i.Init ();
 						}
 					}
-					// The per-bus lists are created only here, after the groups have been
-					// initialised. Saved mute and volume then replace the inspector values before
-					// AdjustVolume applies them.
+					// Saved mute and volume replace the inspector values before AdjustVolume applies
+					// them.
 					foreach (Bus i in Busses) {
 						if (i.busName != "_None") {
-							playingSounds.Add (i.busName, new List<AudioGroup> ());
-							actorBusses.Add (i.busName, new List<ActorGroup> ());
 							if (createPlayerPrefs) {
 								if (PlayerPrefs.HasKey (i.mutePref ())) {
 									if (PlayerPrefs.GetInt (i.mutePref ()) == 0) {
@@ -1865,6 +1864,9 @@ namespace AudioManagement
 		public void RemoveAudioGroup (AudioGroup group)
 		{
 			audioGroups.Remove (group);
+			if (Application.isPlaying) {
+				soundGroups.Remove (group.groupName);
+			}
 		}
 
 		public void RemoveActor (ActorGroup actor)
@@ -1921,6 +1923,9 @@ namespace AudioManagement
 		public void RemovePlaylist (Playlist pList)
 		{
 			playlists.Remove (pList);
+			if (Application.isPlaying) {
+				playlistNames.Remove (pList.playlistName);
+			}
 		}
 
 		public void AddAudioGroup ()

@@ -142,7 +142,7 @@ namespace AudioManagement
             }
 
             //if our return value is NaN
-            if (toReturn == float.NaN)
+            if (float.IsNaN(toReturn))
                 //then set our return value to 0
                 //there is some flaw in this equation
                 return 0;

@@ -221,7 +221,7 @@ namespace AudioManagement.BeatTracking
                             {
                                 manager.MicroBeatsHit();
                                 manager.AllBeatsHit();
-                                manager.SpecificBeatsHit(beats[nextBeat].beatLocation);
+                                manager.SpecificBeatsHit(beats[lastBeat].beatLocation);
                             }
                             nextBeat--;
                             if (nextBeat < 0)

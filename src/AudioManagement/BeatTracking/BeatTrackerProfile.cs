@@ -104,8 +104,7 @@ namespace AudioManagement.BeatTracking {
 				if(i == groups.Count-1 && groups[i] != group) {
 					if(groups[i].groupType == BeatGroup.GroupType.normal) {
 						groups[i].beatsInGroup = (clip.samples - groups[i].startSample) / bpmToSamples(groups[i].bpm);
-						// Measures use the removed group's beatsPerMeasure, not this group's.
-						groups[i].measuresInGroup = groups[i].beatsInGroup / group.beatsPerMeasure;
+						groups[i].measuresInGroup = groups[i].beatsInGroup / groups[i].beatsPerMeasure;
 					}
 				}
 			}
@@ -140,7 +139,7 @@ namespace AudioManagement.BeatTracking {
 						// Subtracts one sample here, unlike the other recalculations, so the last
 						// beat ends before the clip does.
 						groups[i].beatsInGroup = (clip.samples - groups[i].startSample-1) / bpmToSamples(groups[i].bpm);
-						groups[i].measuresInGroup = groups[i].beatsInGroup / group.beatsPerMeasure;
+						groups[i].measuresInGroup = groups[i].beatsInGroup / groups[i].beatsPerMeasure;
 					}
 				}
 			}
@@ -194,7 +193,7 @@ namespace AudioManagement.BeatTracking {
 				if(i == groups.Count-1 && groups[i] != group) {
 					if(groups[i].groupType == BeatGroup.GroupType.normal) {
 						groups[i].beatsInGroup = (clip.samples - groups[i].startSample) / bpmToSamples(groups[i].bpm);
-						groups[i].measuresInGroup = groups[i].beatsInGroup / group.beatsPerMeasure;
+						groups[i].measuresInGroup = groups[i].beatsInGroup / groups[i].beatsPerMeasure;
 					}
 				}
 			}
@@ -233,7 +232,7 @@ namespace AudioManagement.BeatTracking {
 				if(i == groups.Count-1 && groups[i] != group) {
 					if(groups[i].groupType == BeatGroup.GroupType.normal) {
 						groups[i].beatsInGroup = (clip.samples - groups[i].startSample-1) / bpmToSamples(groups[i].bpm);
-						groups[i].measuresInGroup = groups[i].beatsInGroup / group.beatsPerMeasure;
+						groups[i].measuresInGroup = groups[i].beatsInGroup / groups[i].beatsPerMeasure;
 					}
 				}
 			}
@@ -278,9 +277,9 @@ namespace AudioManagement.BeatTracking {
 					beats.Add(b);
 
 					groupcount++;
-					// Moves on one beat before beatsInGroup is reached and then jumps to the next
-					// group's startSample.
-					if (groups.Count > index && groupcount == g.beatsInGroup-1) {
+					// Moves on once beatsInGroup beats are made and then jumps to the next group's
+					// startSample.
+					if (groups.Count > index && groupcount == g.beatsInGroup) {
 						g = groups[index];
 						index++;
 						currentsample = g.startSample;
