@@ -13,6 +13,8 @@ public static class AssetUtilities
     /// <returns>A list of all assets found of that type.</returns>
     public static List<T> FindAssetsByType<T>() where T : Object {
         List<T> assets = new List<T>();
+        // The project's assets are the ones in its Resources folder.
+        assets.AddRange(Resources.LoadAll<T>(string.Empty));
         return assets;
     }
 }
