@@ -30,7 +30,7 @@ namespace UnityEngine
         static readonly Dictionary<int, float> slides = new Dictionary<int, float>();
         static bool building, assets;
         static string sceneToLoad, pressed;
-        static int sliderCount;
+        static int sliderCount, pressedSkip;
         static GameObject hovered;
 
         public static int frameCount { get; private set; }
@@ -83,8 +83,12 @@ namespace UnityEngine
             if (hovered != null && hovered != g) foreach (var b in hovered.GetComponents<MonoBehaviour>()) if (Active(b)) Send(b, "OnMouseExit");
             hovered = g;
         }
-        /// <summary>The OnGUI button with this label returns true in the next frame.</summary>
-        public static void Press(string label) { pressed = label; }
+        /// <summary>The nth OnGUI button (from 1) with this label returns true in the next frame.</summary>
+        public static void Press(string label, int nth = 1)
+        {
+            pressed = label;
+            pressedSkip = nth - 1;
+        }
         /// <summary>The n-th OnGUI slider (from 0, in drawing order) returns value in the next frame.</summary>
         public static void Slide(int n, float value) { slides[n] = value; }
 
@@ -281,7 +285,7 @@ namespace UnityEngine
         internal static void Draw(string kind, string text, float value) { Screen.Add(new Drawn { kind = kind, text = text, value = value }); }
         internal static bool Pressed(string label)
         {
-            if (pressed != label) return false;
+            if (pressed != label || pressedSkip-- > 0) return false;
             pressed = null;
             return true;
         }
