@@ -66,3 +66,98 @@ public class MathAndBeatTests : EngineTest
         Assert.Empty(errors);
     }
 }
+
+public class BeatAndWaveTests : EngineTest
+{
+    [Fact]
+    public void Beat_subscriptions_fire_while_a_profiled_track_plays_and_the_distance_to_a_beat_follows_the_playhead()
+    {
+        var profile = ScriptableObject.CreateInstance<BeatTrackerProfile>();
+        profile.clip = AudioClip.Create("song", 2000, 1, 1000, false);
+        profile.CreateBeatGroup();
+        profile.groups[0].beatsPerMeasure = 2;
+        Play(() =>
+        {
+            var m = Manager();
+            var g = new GameObject("Song");
+            g.transform.parent = m.transform;
+            g.AddComponent<AudioSource>();
+            g.AddComponent<AudioSource>();
+            var list = g.AddComponent<Playlist>();
+            list.AddSong(profile.clip);
+            list.AddSong(AudioClip.Create("filler", 1000, 1, 1000, false));
+            m.playlists.Add(list);
+        });
+        int macro = 0, micro = 0, all = 0, first = 0, second = 0;
+        AudioManager.SubscribeToMacroBeats(() => macro++);
+        AudioManager.SubscribeToMicroBeats(() => micro++);
+        AudioManager.SubscribeToAllBeats(() => all++);
+        AudioManager.SubscribeToSpecificBeats(() => first++, 1);
+        AudioManager.SubscribeToSpecificBeats(() => second++, new[] { 2, 2 });
+
+        Host.Wait(1.04f);
+        Assert.InRange(AudioManager.GetDistanceToBeat(), 0.8f, 1f);
+        Assert.InRange(AudioManager.Instance.beatTracker.NextBeatStartTime() - AudioSettings.dspTime, 0.44, 0.5);
+        Host.Wait(0.22f);
+        Assert.InRange(AudioManager.GetDistanceToBeat(), 0f, 0.2f);
+        Host.Wait(0.6f);
+
+        Assert.Equal(2, macro);
+        Assert.Equal(2, micro);
+        Assert.Equal(4, all);
+        Assert.Equal(2, first);
+        Assert.Equal(4, second);
+    }
+
+    [Fact]
+    public void CreateBeats_puts_one_marker_at_a_cadenza_and_goes_on_after_it()
+    {
+        var p = ScriptableObject.CreateInstance<BeatTrackerProfile>();
+        p.clip = AudioClip.Create("song", 4000, 1, 1000, false);
+        p.CreateBeatGroup();
+        p.ChangeGroupMeasures(p.groups[0], 1);
+        p.CreateBeatGroup();
+        p.groups[1].groupType = BeatTrackerProfile.BeatGroup.GroupType.cadenza;
+        p.ChangeCadenzaEndTime(p.groups[1], 2.5f);
+        p.CreateBeatGroup();
+
+        var beats = p.CreateBeats();
+
+        Assert.Equal(new[] { 0, 500, 1000, 1500, 2000, 2500, 3000, 3500 }, beats.ConvertAll(b => b.sample));
+        Assert.Equal(BeatTrackerProfile.Beat.BeatType.cadenza, beats[4].beatType);
+        Assert.Equal(BeatTrackerProfile.Beat.BeatType.macro, beats[5].beatType);
+        Assert.Equal(2500, p.groups[2].startSample);
+        Assert.Equal(3, p.groups[2].beatsInGroup);
+    }
+
+    [Fact]
+    public void SMPTE_conversions_go_both_ways()
+    {
+        Assert.Equal("00:01:01:12.000", AudioMath.SampleToSMPTE24(2712150));
+        Assert.Equal("00:01:01:12.500", AudioMath.SampleToSMPTE25(2712150));
+        Assert.Equal("01:00:00:00.000", AudioMath.SampleToSMPTE30(44100 * 3600));
+        Assert.Equal("00:00:01:14.985", AudioMath.SampleToSMPTE29(66150));
+        Assert.Equal(2712150, AudioMath.SMPTE24ToSample(0, 1, 1, 12));
+        Assert.Equal(2712150, AudioMath.SMPTE25ToSample(0, 1, 1, 12.5f));
+        Assert.Equal(66150, AudioMath.SMPTE30ToSample(0, 0, 1, 15));
+        Assert.InRange(AudioMath.SMPTE2997ToSample(0, 0, 1, 14.985f), 66149, 66150);
+        Assert.Equal(176410, AudioMath.BeatPosition(2, 120, 44100, 10));
+    }
+
+    [Fact]
+    public void PopulateWave_draws_the_loud_part_taller_than_the_quiet_part()
+    {
+        var clip = AudioClip.Create("wave", 1000, 1, 1000, false);
+        var data = new float[1000];
+        for (int i = 0; i < 1000; i++) data[i] = i < 500 ? 0.8f : 0.1f;
+        clip.SetData(data, 0);
+        var wave = new Waveform { width = 5, height = 100, clip = clip };
+
+        var tex = (Texture2D)wave.PopulateWave();
+
+        int Green(int x) { int n = 0; for (int y = 0; y < 100; y++) if (tex.GetPixel(x, y).g == 1) n++; return n; }
+        Assert.True(Green(0) > 4 * Green(4));
+        Assert.True(Green(4) > 0);
+        Assert.Equal(Color.gray, tex.GetPixel(4, 0));
+    }
+}
