@@ -271,8 +271,9 @@ namespace AudioManagement
                         }
                     }
                     else {
-                        this.ChangeKeyframeValue(0, val, aFloat.minValue);
+                        // The key at time 1 goes first, so placing minValue cannot displace it.
                         this.ChangeKeyframeValue(1, val, aFloat.maxValue);
+                        this.ChangeKeyframeValue(0, val, aFloat.minValue);
                     }
                     break;
             }
