@@ -90,6 +90,14 @@ public class DemoTests : EngineTest
         Assert.Equal("Alex: Did you hear that pop?", Box(6));
         Host.Wait(2.1f);
         Assert.Equal(string.Empty, Box(6));
+
+        var click = Host.Live().First(g => g.name == "DialogueClick");
+        Host.Click(click);
+        Host.Click(click);
+        Assert.Equal("Alex: Did you hear that pop?", click.GetComponent<DialogueOnClick>().text.text);
+        Assert.Single(AudioManager.Instance.actorBusses["SFX"]);
+        Host.Wait(2.1f);
+        Assert.Equal(string.Empty, click.GetComponent<DialogueOnClick>().text.text);
         Assert.Empty(errors);
     }
 

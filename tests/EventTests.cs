@@ -26,6 +26,15 @@ public class EventTests : EngineTest
             p.aFloats.Add(new AudioFloat { name = "Speed", maxValue = 10 });
             Group(m, "Pop", "SFX", Clip("pop", 0.5f));
             Group(m, "Ice", "SFX", Clip("ice", 0.5f));
+            var radio = new GameObject("Tune");
+            radio.transform.parent = m.transform;
+            radio.AddComponent<AudioSource>();
+            radio.AddComponent<AudioSource>();
+            var list = radio.AddComponent<Playlist>();
+            list.playOnStart = false;
+            list.AddSong(Clip("verse", 5));
+            list.AddSong(Clip("chorus", 5));
+            m.playlists.Add(list);
             var g = new GameObject("Storm");
             g.transform.parent = m.transform;
             ev = g.AddComponent<AudioEvent>();
@@ -45,6 +54,37 @@ public class EventTests : EngineTest
         Assert.Equal(1, Playing("Ice"));
         AudioManager.CallEvent("Calm");
         Assert.Single(errors);
+    }
+
+    static AudioEventPart Do(params (AudioEventAction.EventAction action, string name)[] actions)
+    {
+        var part = Part(AudioEventPart.EventType.Action);
+        foreach (var a in actions) part.actions.Add(new AudioEventAction { eventAction = a.action, groupNames = new List<string> { a.name } });
+        return part;
+    }
+
+    [Fact]
+    public void Actions_start_pause_resume_advance_and_end_playlists_and_stop_sounds()
+    {
+        var wait = Part(AudioEventPart.EventType.Wait);
+        wait.value = 0.1f;
+        Scene(Do((AudioEventAction.EventAction.StartPlaylist, "Tune"), (AudioEventAction.EventAction.PlaySound, "Pop")), wait,
+            Do((AudioEventAction.EventAction.PausePlaylist, "Tune"), (AudioEventAction.EventAction.StopSound, "Pop")), wait,
+            Do((AudioEventAction.EventAction.ResumePlaylist, "Tune"), (AudioEventAction.EventAction.AdvancePlaylist, "Tune")), wait,
+            Do((AudioEventAction.EventAction.EndPlaylist, "Tune")));
+        var tune = m.playlistNames["Tune"];
+
+        AudioManager.CallEvent("Storm");
+        Assert.True(tune.isPlaying());
+        Assert.Equal(1, Playing("Pop"));
+        Host.Wait(0.1f);
+        Assert.True(tune.paused);
+        Host.Frame();
+        Assert.Equal(0, Playing("Pop"));
+        Host.Wait(0.1f);
+        Assert.Equal("chorus", tune.GetCurrentSongName());
+        Host.Wait(0.1f);
+        Assert.False(tune.isPlaying());
     }
 
     [Fact]
