@@ -73,6 +73,7 @@ public class EventTests : EngineTest
             Do((AudioEventAction.EventAction.ResumePlaylist, "Tune"), (AudioEventAction.EventAction.AdvancePlaylist, "Tune")), wait,
             Do((AudioEventAction.EventAction.EndPlaylist, "Tune")));
         var tune = m.playlistNames["Tune"];
+        Host.Frame();
 
         AudioManager.CallEvent("Storm");
         Assert.True(tune.isPlaying());
