@@ -37,13 +37,9 @@ public class MathAndBeatTests : EngineTest
         Assert.Equal(2, p.groups[1].measuresInGroup);
     }
 
-    [Fact]
-    public void A_reversed_profiled_track_reports_the_beat_it_passes()
+    /// <summary>A scene whose playlist plays the profile's clip (and a filler track, if given) at a pitch.</summary>
+    internal static void ProfiledPlaylist(BeatTrackerProfile profile, float pitch, params AudioClip[] more)
     {
-        var profile = Profile(2);
-        profile.CreateBeatGroup();
-        profile.groups[0].beatsPerMeasure = 2;
-        Playlist list = null;
         Play(() =>
         {
             var m = Manager();
@@ -51,12 +47,21 @@ public class MathAndBeatTests : EngineTest
             g.transform.parent = m.transform;
             g.AddComponent<AudioSource>();
             g.AddComponent<AudioSource>();
-            list = g.AddComponent<Playlist>();
-            list.playlist = new System.Collections.Generic.List<Playlist.PlaylistClip>();
+            var list = g.AddComponent<Playlist>();
             list.AddSong(profile.clip);
-            list.pitch = -1;
+            foreach (var clip in more) list.AddSong(clip);
+            list.pitch = pitch;
             m.playlists.Add(list);
         });
+    }
+
+    [Fact]
+    public void A_reversed_profiled_track_reports_the_beat_it_passes()
+    {
+        var profile = Profile(2);
+        profile.CreateBeatGroup();
+        profile.groups[0].beatsPerMeasure = 2;
+        ProfiledPlaylist(profile, -1);
         int second = 0;
         AudioManager.SubscribeToSpecificBeats(() => second++, 2);
 
@@ -76,18 +81,7 @@ public class BeatAndWaveTests : EngineTest
         profile.clip = AudioClip.Create("song", 2000, 1, 1000, false);
         profile.CreateBeatGroup();
         profile.groups[0].beatsPerMeasure = 2;
-        Play(() =>
-        {
-            var m = Manager();
-            var g = new GameObject("Song");
-            g.transform.parent = m.transform;
-            g.AddComponent<AudioSource>();
-            g.AddComponent<AudioSource>();
-            var list = g.AddComponent<Playlist>();
-            list.AddSong(profile.clip);
-            list.AddSong(AudioClip.Create("filler", 1000, 1, 1000, false));
-            m.playlists.Add(list);
-        });
+        MathAndBeatTests.ProfiledPlaylist(profile, 1, AudioClip.Create("filler", 1000, 1, 1000, false));
         int macro = 0, micro = 0, all = 0, first = 0, second = 0;
         AudioManager.SubscribeToMacroBeats(() => macro++);
         AudioManager.SubscribeToMicroBeats(() => micro++);
