@@ -57,6 +57,22 @@ public abstract class EngineTest : IDisposable
         return AudioClip.Create(name, (int)(seconds * 1000), 1, 1000, false);
     }
 
+    /// <summary>What an editor does to map a parameter onto a group's property: keys are (time, value), in order.</summary>
+    protected static ParameterEffect Effect(AudioObject target, AudioParameters p, AudioParameterType type, string parameter, string property, params (float time, float value)[] keys)
+    {
+        var e = target.gameObject.AddComponent<ParameterEffect>();
+        e.aParams = p;
+        e.parameter = type;
+        e.parameterName = parameter;
+        e.SetProperty(property);
+        e.objectType = AudioObjectType.Group;
+        e.SetEnumInts();
+        e.GetParameter();
+        e.SetInitialCurve();
+        for (int i = 0; i < keys.Length; i++) e.ChangeKeyframeValue(i, keys[i].value, keys[i].time);
+        return e;
+    }
+
     protected static AudioGroup Group(AudioManager m, string name, string bus, params AudioClip[] clips)
     {
         var g = new GameObject(name);

@@ -13,23 +13,6 @@ public class ManagerTests : EngineTest
         return p;
     }
 
-    /// <summary>What an editor does to map an enum parameter onto a group's or playlist's property.</summary>
-    static ParameterEffect Effect(AudioObject target, AudioParameters p, string parameter, string property, AudioObjectType type, params float[] values)
-    {
-        var e = target.gameObject.AddComponent<ParameterEffect>();
-        e.aParams = p;
-        e.parameter = AudioParameterType.aEnum;
-        e.parameterName = parameter;
-        e.SetProperty(property);
-        e.objectType = type;
-        e.SetEnumInts();
-        e.GetParameter();
-        e.SetInitialCurve();
-        for (int i = 0; i < values.Length; i++) e.ChangeKeyframeValue(i, values[i], i);
-        e.TransitionTime = 0.5f;
-        return e;
-    }
-
     [Fact]
     public void A_parameter_effect_on_a_group_of_a_named_bus_starts_and_fades_the_group_to_the_curve_value()
     {
@@ -38,7 +21,8 @@ public class ManagerTests : EngineTest
             var m = Manager("SFX");
             m.aParams = EnumParams("Mood", "Calm", "Tense");
             var g = Group(m, "Wind", "SFX", Clip("wind", 1));
-            g.volumeParam = Effect(g, m.aParams, "Mood", "Volume", AudioObjectType.Group, 1f, 0.2f);
+            g.volumeParam = Effect(g, m.aParams, AudioParameterType.aEnum, "Mood", "Volume", (0, 1f), (1, 0.2f));
+            g.volumeParam.TransitionTime = 0.5f;
             g.volumeParamSet = true;
         });
         Assert.Empty(errors);

@@ -16,18 +16,7 @@ public class ParameterTests : EngineTest
             m.aParams.aBools.Add(new AudioBool { name = "Night" });
             m.aParams.PopulateDictionaries();
             var g = Group(m, "Hum", "SFX", Clip("hum", 1));
-            var e = g.gameObject.AddComponent<ParameterEffect>();
-            e.aParams = m.aParams;
-            e.parameter = AudioParameterType.aFloat;
-            e.parameterName = "Level";
-            e.SetProperty("Volume");
-            e.objectType = AudioObjectType.Group;
-            e.SetEnumInts();
-            e.GetParameter();
-            e.SetInitialCurve();
-            e.ChangeKeyframeValue(0, 0, 0);
-            e.ChangeKeyframeValue(1, 1, 10);
-            g.volumeParam = e;
+            g.volumeParam = Effect(g, m.aParams, AudioParameterType.aFloat, "Level", "Volume", (0, 0f), (10, 1f));
             g.volumeParamSet = true;
         });
     }
