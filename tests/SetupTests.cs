@@ -163,4 +163,18 @@ public class SetupTests : EngineTest
         Assert.Empty(m.actors);
         Assert.Single(m.audioGroups);
     }
+
+    [Fact]
+    public void Events_and_playlists_made_by_the_set_up_calls_keep_their_own_lists()
+    {
+        var m = new GameObject("AudioManager").AddComponent<AudioManager>();
+        m.CreateEvent();
+        m.CreateEvent();
+        m.events[0].parts.Add(new AudioEventPart());
+        Assert.Empty(m.events[1].parts);
+        m.CreatePlaylist();
+        m.CreatePlaylist();
+        m.playlists[0].AddSong(Resources.Load<AudioClip>("Clips/Pop"));
+        Assert.Empty(m.playlists[1].GetSongNamesInPlayingOrder());
+    }
 }

@@ -1369,6 +1369,7 @@ namespace AudioManagement
 					// The clone shares the template's line tables by reference.
 					temp2.linePositions = temp.linePositions;
 					temp2.groupedLines = temp.groupedLines;
+					temp2.singleLines = temp.singleLines;
 					// Earlier lines are stopped before the new clone is registered, so the new
 					// clone is never stopped by its own call.
 					if (temp2.noOverlap) {
@@ -1409,6 +1410,7 @@ namespace AudioManagement
 					temp2.gameObject.name = actorName;
 					temp2.linePositions = temp.linePositions;
 					temp2.groupedLines = temp.groupedLines;
+					temp2.singleLines = temp.singleLines;
 					if (temp2.noOverlap) {
 						StopAllActorDialogue (actorName);
 					}

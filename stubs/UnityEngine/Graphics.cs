@@ -82,7 +82,7 @@ namespace UnityEngine
         public void Apply() { }
     }
 
-    public struct Keyframe
+    [Serializable] public struct Keyframe
     {
         public float time, value;
         public Keyframe(float time, float value) { this.time = time; this.value = value; }

@@ -228,8 +228,9 @@ namespace UnityEngine
             c.destroyed = true;
         }
 
-        /// <summary>Copies a GameObject with its children and scripts; references into the copied hierarchy
-        /// are pointed at their copies. Returns the map from originals to copies.</summary>
+        /// <summary>Copies a GameObject with its children, the engine's components' settings and the scripts'
+        /// serialized fields; references into the copied hierarchy are pointed at their copies. Returns the map
+        /// from originals to copies.</summary>
         internal static Dictionary<Object, Object> Clone(GameObject source)
         {
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
@@ -242,7 +243,8 @@ namespace UnityEngine
             foreach (var pair in map.Where(p => p.Key is Component && !(p.Key is Transform)).ToList())
                 for (Type t = pair.Key.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        f.SetValue(pair.Value, Remap(f.GetValue(pair.Key), map));
+                        if (t.Assembly == typeof(Object).Assembly) f.SetValue(pair.Value, Remap(f.GetValue(pair.Key), map));
+                        else CopySerialized(f, pair.Key, pair.Value, map);
             if (!building)
             {
                 pendingAwake.RemoveAll(c => map.ContainsKey(c));
@@ -261,6 +263,52 @@ namespace UnityEngine
             foreach (var c in source.components.Where(c => !c.destroyed)) map[c] = g.AddComponent(c.GetType());
             foreach (Transform t in source.transform.children.ToList()) Shell(t.gameObject, g.transform, map);
             return g;
+        }
+
+        /// <summary>A script's field as the engine serializes it: public or [SerializeField], not readonly or
+        /// [NonSerialized], of a serializable type; the copy gets its own deep copy. Other fields stay as on a new object.</summary>
+        static void CopySerialized(FieldInfo f, object from, object to, Dictionary<Object, Object> map)
+        {
+            if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || !Serializable(f.FieldType)) return;
+            object value = Copy(f.GetValue(from), map);
+            if (value != null) f.SetValue(to, value);
+        }
+
+        static bool Serializable(Type t)
+        {
+            if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType());
+            if (t.IsGenericType) return t.GetGenericTypeDefinition() == typeof(List<>) && Serializable(t.GetGenericArguments()[0]);
+            return t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(AnimationCurve) || typeof(Object).IsAssignableFrom(t)
+                || (t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly);
+        }
+
+        static object Copy(object value, Dictionary<Object, Object> map)
+        {
+            switch (value)
+            {
+                case null: case string _: return value;
+                case Object o: return Remap(o, map);
+                case AnimationCurve curve:
+                    var newCurve = new AnimationCurve();
+                    foreach (var k in curve.keys) newCurve.AddKey(k.time, k.value);
+                    return newCurve;
+                case Array a:
+                    var array = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
+                    for (int i = 0; i < a.Length; i++) array.SetValue(Copy(a.GetValue(i), map), i);
+                    return array;
+                case IList l:
+                    var list = (IList)Activator.CreateInstance(l.GetType());
+                    foreach (var item in l) list.Add(Copy(item, map));
+                    return list;
+            }
+            var type = value.GetType();
+            if (type.IsPrimitive || type.IsEnum) return value;
+            object copy = type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
+                ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            for (Type t = type; t != typeof(object) && t != typeof(ValueType); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    CopySerialized(f, value, copy, map);
+            return copy;
         }
 
         static object Remap(object value, Dictionary<Object, Object> map)
