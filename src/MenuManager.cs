@@ -33,19 +33,19 @@ public class MenuManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Pushes the restored toggle state back to the audio buses without saving (false), after Awake
-    /// has filled the controls.
+    /// Pushes the restored toggle state back to the audio buses and saves it (true), after Awake
+    /// has filled the controls (their change events may have saved the flipped mute).
     /// </summary>
     void Start() {
         if (SfxT.isOn) {
-            AudioManager.MuteBus("SFX", false);
+            AudioManager.MuteBus("SFX", true);
         } else {
-            AudioManager.UnmuteBus("SFX", false);
+            AudioManager.UnmuteBus("SFX", true);
         }
         if (musicT.isOn) {
-            AudioManager.MuteBus("Music", false);
+            AudioManager.MuteBus("Music", true);
         } else {
-            AudioManager.UnmuteBus("Music", false);
+            AudioManager.UnmuteBus("Music", true);
         }
 
         StartCoroutine(FadeIn());

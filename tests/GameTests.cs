@@ -56,18 +56,21 @@ public class GameTests : EngineTest
         Assert.Equal(0.3f, AudioManager.GetBusVolume("Music"));
         Assert.True(AudioManager.isBusMuted("SFX"));
 
-        Host.Reset();
-        AudioManager.Instance = null;
-        Scenes.Register();
-        Host.Play("Menu");
-        Host.Frame();
-        menu = Find<MenuManager>("MenuManager");
+        for (int restart = 0; restart < 2; restart++)
+        {
+            Host.Reset();
+            AudioManager.Instance = null;
+            Scenes.Register();
+            Host.Play("Menu");
+            Host.Frame();
+            menu = Find<MenuManager>("MenuManager");
 
-        Assert.Equal(0.3f, menu.musicS.value);
-        Assert.Equal(0.3f, AudioManager.GetBusVolume("Music"));
-        Assert.True(menu.SfxT.isOn);
-        Assert.True(AudioManager.isBusMuted("SFX"));
-        Assert.False(menu.musicT.isOn);
+            Assert.Equal(0.3f, menu.musicS.value);
+            Assert.Equal(0.3f, AudioManager.GetBusVolume("Music"));
+            Assert.True(menu.SfxT.isOn);
+            Assert.True(AudioManager.isBusMuted("SFX"));
+            Assert.False(menu.musicT.isOn);
+        }
     }
 
     [Fact]
