@@ -137,6 +137,7 @@ public class AudioGroupRuleTests : EngineTest
         Assert.Equal(0.5f, copies[1].sources[0].volume);
         Assert.Equal(0.3f, AudioManager.GetAudioGroupSpatialBlend("Steps"));
         Assert.Equal(3f, AudioManager.GetAudioGroupPitch("Steps"));
+        Assert.All(copies, c => Assert.Equal((3f, 0.3f), (c.sources[0].pitch, c.sources[0].spatialBlend)));
         AudioManager.ResetAudioGroupPitch("Steps");
         Assert.Equal(1f, AudioManager.GetAudioGroupPitch("Steps"));
 
@@ -155,5 +156,21 @@ public class AudioGroupRuleTests : EngineTest
         Host.Frame();
         Assert.False(AudioManager.isAudioGroupPlaying("Steps"));
         Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void Muting_a_group_mutes_it_alone_after_another_group_is_removed()
+    {
+        Play(() =>
+        {
+            m = Manager("SFX");
+            foreach (var name in new[] { "A", "B", "C" }) Group(m, name, "SFX", Clip(name, 1));
+        });
+        m.RemoveAudioGroup(m.soundGroups["A"]);
+        AudioManager.MuteAudioGroup("B");
+        Assert.False(m.soundGroups["C"].mute);
+        AudioManager.MuteAudioGroup("C");
+        AudioManager.UnmuteAudioGroup("B");
+        Assert.True(m.soundGroups["C"].mute);
     }
 }

@@ -49,9 +49,12 @@ public class BusTests : EngineTest
             m = Manager("SFX");
             m.createPlayerPrefs = true;
             Group(m, "Hi", "SFX", Clip("hi", 1));
+            Group(m, "Hum", "", Clip("hum", 1));
         });
         AudioManager.PlaySound("Hi", null);
+        AudioManager.PlaySound("Hum", null);
         var source = m.playingSounds["SFX"][0].sources[0];
+        var noBus = m.playingSounds["_None"][0].sources[0];
 
         AudioManager.ChangeMasterVolume(0.5f, true);
         Assert.Equal(0.5f, source.volume);
@@ -66,11 +69,13 @@ public class BusTests : EngineTest
         AudioManager.PauseEverything();
         Host.Wait(1.5f);
         Assert.Single(m.playingSounds["SFX"]);
+        Assert.Single(m.playingSounds["_None"]);
         AudioManager.ResumeEverything();
-        Assert.True(source.isPlaying);
+        Assert.True(source.isPlaying && noBus.isPlaying);
         AudioManager.StopEverything();
         Host.Frame();
         Assert.Empty(m.playingSounds["SFX"]);
+        Assert.Empty(m.playingSounds["_None"]);
     }
 
     [Fact]

@@ -18,6 +18,10 @@ public class ParameterTests : EngineTest
             var g = Group(m, "Hum", "SFX", Clip("hum", 1));
             g.volumeParam = Effect(g, m.aParams, AudioParameterType.aFloat, "Level", "Volume", (0, 0f), (10, 1f));
             g.volumeParamSet = true;
+            var buzz = Group(m, "Buzz", "SFX", Clip("buzz", 1));
+            buzz.volumeParam = Effect(buzz, m.aParams, AudioParameterType.aBool, "Night", "Volume", (0, 1f), (1, 0.2f));
+            buzz.volumeParam.TransitionTime = 1;
+            buzz.volumeParamSet = true;
         });
     }
 
@@ -51,6 +55,8 @@ public class ParameterTests : EngineTest
 
         AudioManager.SetBoolParameterImmediate("Night", true);
         Assert.True(AudioManager.GetBoolParameter("Night"));
+        Host.Frame();
+        Assert.Equal(0.2f, AudioManager.GetAudioGroupVolume("Buzz"), 4);
         AudioManager.SetBoolParameter("Night", false);
         Assert.False(m.aParams.rtaBools["Night"].value);
 

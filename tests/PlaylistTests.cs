@@ -31,7 +31,7 @@ public class PlaylistTests : EngineTest
     [Fact]
     public void Tracks_hand_over_after_the_gap()
     {
-        Scene(0.5f, "a", "b");
+        Scene(0.5f, "a", "b", "c");
         Assert.Equal("a", AudioManager.Instance.playlistNames["Radio"].GetCurrentSongName());
 
         Host.Wait(1.2f);
@@ -41,6 +41,11 @@ public class PlaylistTests : EngineTest
         Host.Wait(0.5f);
         Assert.False(AudioManager.isPlaylistBetweenTracks("Radio"));
         Assert.Equal("b", Current().clip.name);
+        Assert.InRange(Current().time, 0.1f, 0.3f);
+        Host.Wait(1);
+        Assert.Equal("c", list.GetCurrentSongName());
+        Assert.Equal(0f, Current().time);
+        Host.Wait(0.5f);
         Assert.InRange(Current().time, 0.1f, 0.3f);
     }
 

@@ -786,8 +786,8 @@ namespace AudioManagement
 
 		public static void PauseEverything ()
 		{
-			foreach (Bus i in Instance.Busses) {
-				foreach (AudioGroup j in Instance.playingSounds[i.busName]) {
+			foreach (List<AudioGroup> i in Instance.playingSounds.Values) {
+				foreach (AudioGroup j in i) {
 					j.PauseSound ();
 				}
 			}
@@ -798,8 +798,8 @@ namespace AudioManagement
 
 		public static void ResumeEverything ()
 		{
-			foreach (Bus i in Instance.Busses) {
-				foreach (AudioGroup j in Instance.playingSounds[i.busName]) {
+			foreach (List<AudioGroup> i in Instance.playingSounds.Values) {
+				foreach (AudioGroup j in i) {
 					j.ResumeSound ();
 				}
 			}
@@ -810,8 +810,8 @@ namespace AudioManagement
 
 		public static void StopEverything ()
 		{
-			foreach (Bus i in Instance.Busses) {
-				foreach (AudioGroup j in Instance.playingSounds[i.busName]) {
+			foreach (List<AudioGroup> i in Instance.playingSounds.Values) {
+				foreach (AudioGroup j in i) {
 					j.Stop ();
 				}
 			}
@@ -1077,14 +1077,12 @@ namespace AudioManagement
 		}
 
 		/// <summary>
-		/// Mutes the dictionary entry and the list entry by indexPosition, and then every live
-		/// clone.
+		/// Mutes the group, and then every live clone of it.
 		/// </summary>
 		public static void MuteAudioGroup (string groupName)
 		{
 			if (Instance.soundGroups.ContainsKey (groupName)) {
 				Instance.soundGroups [groupName].SetMute(true);
-				Instance.audioGroups [Instance.soundGroups [groupName].indexPosition].SetMute (true);
 				string bus = Instance.soundGroups [groupName].Bus;
 				for (int i = 0; i < Instance.playingSounds[bus].Count; i++) {
 					AudioGroup temp = Instance.playingSounds[bus][i];
@@ -1104,7 +1102,6 @@ namespace AudioManagement
 		{
 			if (Instance.soundGroups.ContainsKey (groupName)) {
 				Instance.soundGroups [groupName].SetMute(false);
-				Instance.audioGroups [Instance.soundGroups [groupName].indexPosition].SetMute (false);
 				string bus = Instance.soundGroups [groupName].Bus;
 				for (int i = 0; i < Instance.playingSounds[bus].Count; i++) {
 					AudioGroup temp = Instance.playingSounds[bus][i];
@@ -1134,7 +1131,7 @@ namespace AudioManagement
 					for (int i = 0; i < Instance.playingSounds[bus].Count; i++) {
 						AudioGroup temp = Instance.playingSounds[bus][i];
 						if (temp.groupName == groupName) {
-							temp.pitch = pitch;
+							temp.SetPitch (pitch);
 						}
 					}
 				}
@@ -1281,7 +1278,7 @@ namespace AudioManagement
 					for (int i = 0; i < Instance.playingSounds[bus].Count; i++) {
 						AudioGroup temp = Instance.playingSounds[bus][i];
 						if (temp.groupName == groupName) {
-							temp.spatialBlend = blend;
+							temp.SetSpatialBlend (blend);
 						}
 					}
 				}

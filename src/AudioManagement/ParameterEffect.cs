@@ -691,6 +691,8 @@ namespace AudioManagement
         /// with no fade.
         /// </summary>
         public void UpdateImmediate() {
+            // A fade started by the same change would otherwise go on from where it was.
+            if (fadeRoutine != null) { StopCoroutine(fadeRoutine); }
             bool val = false;
             int time = 0;
             switch (parameter) {

@@ -23,6 +23,7 @@ namespace AudioManagement
         bool managerExists = false;
         public float gapBetweenTracks;
         float betweenTracksTimer;
+        double nextStartTime;
         bool isLooping = false;
         PlaylistClip currentlyPlaying;
         bool destroyWhenStopped = false;
@@ -505,7 +506,8 @@ namespace AudioManagement
                 }
                 else
                 {
-                    ScheduleNext();
+                    // The new current track may still be waiting out the gap before it starts.
+                    ScheduleNext(System.Math.Max(0, nextStartTime - AudioSettings.dspTime));
                 }
             }
 
@@ -567,8 +569,8 @@ namespace AudioManagement
             return (gapBetweenTracks + (sources[currentSource].clip.length - sources[currentSource].time) / sources[currentSource].pitch);
         }
 
-        //Schedule the next clip
-        void ScheduleNext()
+        //Schedule the next clip, wait seconds before the current one starts
+        void ScheduleNext(double wait = 0)
         {
             // Loads the track at currentClip onto the idle source and starts its beat tracker
             // early. The tracker waits until that source is actually playing.
@@ -577,7 +579,8 @@ namespace AudioManagement
             {
                 playlist[currentClip].beatTracker.StartTracker(sources[nextSource]);
             }
-            sources[nextSource].PlayScheduled(AudioSettings.dspTime + ScheduleTime());
+            nextStartTime = AudioSettings.dspTime + wait + ScheduleTime();
+            sources[nextSource].PlayScheduled(nextStartTime);
             if (playlistPlaying)
             {
                 // betweenTracksTimer counts down each frame in Update, so isBetweenTracks stays
