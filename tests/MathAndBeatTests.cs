@@ -37,8 +37,8 @@ public class MathAndBeatTests : EngineTest
         Assert.Equal(2, p.groups[1].measuresInGroup);
     }
 
-    /// <summary>A scene whose playlist plays the profile's clip (and a filler track, if given) at a pitch.</summary>
-    internal static void ProfiledPlaylist(BeatTrackerProfile profile, float pitch, params AudioClip[] more)
+    /// <summary>A scene whose playlist plays the profile's clip alone at a pitch.</summary>
+    internal static void ProfiledPlaylist(BeatTrackerProfile profile, float pitch)
     {
         Play(() =>
         {
@@ -49,7 +49,6 @@ public class MathAndBeatTests : EngineTest
             g.AddComponent<AudioSource>();
             var list = g.AddComponent<Playlist>();
             list.AddSong(profile.clip);
-            foreach (var clip in more) list.AddSong(clip);
             list.pitch = pitch;
             m.playlists.Add(list);
         });
@@ -81,7 +80,7 @@ public class BeatAndWaveTests : EngineTest
         profile.clip = AudioClip.Create("song", 2000, 1, 1000, false);
         profile.CreateBeatGroup();
         profile.groups[0].beatsPerMeasure = 2;
-        MathAndBeatTests.ProfiledPlaylist(profile, 1, AudioClip.Create("filler", 1000, 1, 1000, false));
+        MathAndBeatTests.ProfiledPlaylist(profile, 1);
         int macro = 0, micro = 0, all = 0, first = 0, second = 0;
         AudioManager.SubscribeToMacroBeats(() => macro++);
         AudioManager.SubscribeToMicroBeats(() => micro++);
@@ -92,15 +91,19 @@ public class BeatAndWaveTests : EngineTest
         Host.Wait(1.04f);
         Assert.InRange(AudioManager.GetDistanceToBeat(), 0.8f, 1f);
         Assert.InRange(AudioManager.Instance.beatTracker.NextBeatStartTime() - AudioSettings.dspTime, 0.44, 0.5);
+        Assert.InRange(AudioManager.Instance.beatTracker.NextSpecificBeatStartTime(3) - AudioSettings.dspTime, 0.44, 0.5);
         Host.Wait(0.22f);
         Assert.InRange(AudioManager.GetDistanceToBeat(), 0f, 0.2f);
         Host.Wait(0.6f);
+        Assert.Equal(0f, AudioManager.GetDistanceToBeat());
 
         Assert.Equal(2, macro);
         Assert.Equal(2, micro);
         Assert.Equal(4, all);
         Assert.Equal(2, first);
         Assert.Equal(4, second);
+        Host.Wait(2);
+        Assert.Equal(8, all);
     }
 
     [Fact]
@@ -135,7 +138,7 @@ public class BeatAndWaveTests : EngineTest
         Assert.Equal(2712150, AudioMath.SMPTE25ToSample(0, 1, 1, 12.5f));
         Assert.Equal(66150, AudioMath.SMPTE30ToSample(0, 0, 1, 15));
         Assert.InRange(AudioMath.SMPTE2997ToSample(0, 0, 1, 14.985f), 66149, 66150);
-        Assert.Equal(176410, AudioMath.BeatPosition(2, 120, 44100, 10));
+        Assert.Equal(44110, AudioMath.BeatPosition(2, 120, 44100, 10));
     }
 
     [Fact]

@@ -155,6 +155,9 @@ public class SetupTests : EngineTest
         Assert.Equal(new[] { "Playlist" }, m.PlaylistList());
 
         m.AddBus("Music");
+        m.AddBus("Voice");
+        Assert.Equal(new[] { "Voice" }, m.Busses[0].availableSendBusses());
+        m.RemoveBus(m.Busses[1]);
         m.RemoveBus(m.Busses[0]);
         m.CreateActor();
         m.RemoveActor(m.actors[0]);
@@ -176,5 +179,32 @@ public class SetupTests : EngineTest
         m.CreatePlaylist();
         m.playlists[0].AddSong(Resources.Load<AudioClip>("Clips/Pop"));
         Assert.Empty(m.playlists[1].GetSongNamesInPlayingOrder());
+    }
+
+    [Fact]
+    public void Single_lines_follow_their_lines_when_lines_are_moved_or_removed()
+    {
+        Play(() =>
+        {
+            var m = Manager("Voice");
+            var actor = new GameObject("Alex");
+            actor.transform.parent = m.transform;
+            actor.AddComponent<AudioSource>();
+            var alex = actor.AddComponent<ActorGroup>();
+            alex.Bus = "Voice";
+            var first = alex.AddLine();
+            first.type = ActorGroup.LineGroup.groupType.single;
+            alex.AddLineFile(first, "Clips/Pop");
+            alex.AddLineFile(alex.AddLine(), "Clips/Ice");
+            alex.MoveLineDown(first);
+            var gone = alex.AddLine();
+            alex.MoveLineUp(gone);
+            alex.RemoveLine(gone);
+            m.actors.Add(alex);
+        });
+        AudioManager.PlayDialogue("Alex", "Line_0", null);
+        AudioManager.PlayDialogue("Alex", "Line_1", null);
+        var voices = AudioManager.Instance.actorBusses["Voice"];
+        Assert.Equal(new[] { "Pop", "Ice" }, voices.Select(a => a.sources[0].clip.name));
     }
 }

@@ -484,7 +484,7 @@ namespace AudioManagement
         }
         /// <summary>
         /// After a removal, positions above the removed one shift down by one, keeping position
-        /// equal to the list index. The single and grouped dictionaries are not rekeyed here.
+        /// equal to the list index. singleLines follows them; groupedLines is rebuilt by Init.
         /// </summary>
         public void RemoveLine(LineGroup line)
         {
@@ -499,6 +499,11 @@ namespace AudioManagement
                     lines[l.position] = l;
                 }
             }
+            singleLines.Remove(pos);
+            for (int i = pos + 1; i <= lines.Count; i++)
+            {
+                SwapSingleLines(i - 1, i);
+            }
             currentPosition--;
         }
         /// <summary>
@@ -511,6 +516,7 @@ namespace AudioManagement
 
             if (lines.Count > l.position + 1)
             {
+                SwapSingleLines(l.position, l.position + 1);
                 lines[l.position] = lines[l.position + 1];
                 lines[l.position].position = l.position;
                 lines[l.position + 1] = l;
@@ -525,11 +531,27 @@ namespace AudioManagement
             LineGroup l = line;
             if (l.position > 0)
             {
+                SwapSingleLines(l.position, l.position - 1);
                 lines[l.position] = lines[l.position - 1];
                 lines[l.position].position = l.position;
                 lines[l.position - 1] = l;
                 lines[l.position - 1].position = l.position - 1;
             }
+        }
+
+        /// <summary>
+        /// Swaps the singleLines entries at positions a and b (either may be missing), so they
+        /// follow lines that change places.
+        /// </summary>
+        void SwapSingleLines(int a, int b)
+        {
+            LineSingle atA, atB;
+            bool hasA = singleLines.TryGetValue(a, out atA);
+            bool hasB = singleLines.TryGetValue(b, out atB);
+            singleLines.Remove(a);
+            singleLines.Remove(b);
+            if (hasA) singleLines.Add(b, atA);
+            if (hasB) singleLines.Add(a, atB);
         }
 
         /// <summary>

@@ -1946,6 +1946,7 @@ namespace AudioManagement
 			Busses.Add (temp);
 			temp.busName = busName;
 			temp.busVolume = 1;
+			temp.manager = this;
 		}
 
 		public void RemoveBus (Bus bus)

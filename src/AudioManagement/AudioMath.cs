@@ -152,13 +152,13 @@ namespace AudioManagement
         }
 
         /// <summary>
-        /// Computes (BPM / 60) * sampleRate * beatNumber in float, truncates it to int, then
-        /// offsets by startingSample.
+        /// Computes (60 / BPM) * sampleRate * beatNumber (one beat lasts 60 / BPM seconds) in float,
+        /// truncates it to int, then offsets by startingSample.
         /// </summary>
         public static int BeatPosition (int beatNumber, float BPM, int sampleRate = 44100, int startingSample = 0)
         {
             //get our sample from our BPM
-            int toReturn = (int)((BPM / 60) * sampleRate * beatNumber);
+            int toReturn = (int)((60 / BPM) * sampleRate * beatNumber);
 
             //add our starting sample to our position
             toReturn += startingSample;

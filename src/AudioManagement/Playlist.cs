@@ -256,6 +256,8 @@ namespace AudioManagement
                 sources[currentSource].Stop();
                 if (currentlyPlaying.beatTracker != null)
                     currentlyPlaying.beatTracker.StopTracker();
+                if (currentlyPlaying.beatTracker != null && currentlyPlaying == playlist[currentClip])
+                    currentlyPlaying.beatTracker.StartTracker(sources[nextSource]);
                 sources[nextSource].PlayScheduled(AudioSettings.dspTime);
                 // currentClip already points at the track loaded on nextSource, so reading it here
                 // picks the track that is starting.
@@ -479,8 +481,13 @@ namespace AudioManagement
             if (paused == false && playlistPlaying == true && (sources[currentSource].isPlaying == false))
             {
                 // The previous tracker stops here. The new track's tracker was already started by
-                // ScheduleNext when it was queued.
-                if (currentlyPlaying.beatTracker != null)
+                // ScheduleNext when it was queued; a one-track list plays the same clip again, and
+                // its tracker goes on with the source that starts now.
+                if (currentlyPlaying.beatTracker != null && currentlyPlaying == playlist[currentClip])
+                {
+                    currentlyPlaying.beatTracker.source = sources[nextSource];
+                }
+                else if (currentlyPlaying.beatTracker != null)
                 {
                     currentlyPlaying.beatTracker.StopTracker();
                 }
@@ -573,9 +580,10 @@ namespace AudioManagement
         void ScheduleNext(double wait = 0)
         {
             // Loads the track at currentClip onto the idle source and starts its beat tracker
-            // early. The tracker waits until that source is actually playing.
+            // early. The tracker waits until that source is actually playing. The clip playing now
+            // (a one-track list) keeps its tracker until the hand-over.
             sources[nextSource].clip = playlist[currentClip].clip;
-            if (playlist[currentClip].beatTracker != null)
+            if (playlist[currentClip].beatTracker != null && playlist[currentClip] != currentlyPlaying)
             {
                 playlist[currentClip].beatTracker.StartTracker(sources[nextSource]);
             }

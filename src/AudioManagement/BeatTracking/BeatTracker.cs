@@ -20,9 +20,10 @@ namespace AudioManagement.BeatTracking
         /// </summary>
         public float DistanceToBeat()
         {
-            if (source.isPlaying && source.clip.name == clipName)
+            // Before the first beat and after the last one (nextBeat 0) no beat pair is around the
+            // playhead, and the answer is 0.
+            if (source.isPlaying && source.clip.name == clipName && nextBeat > 0)
             {
-                // Reads beats[nextBeat - 1], so nextBeat must be at least 1 here.
                 float distance = beats[nextBeat].sample - beats[nextBeat - 1].sample;
                 distance = (source.timeSamples - beats[nextBeat - 1].sample) / distance;
                 if (distance > 1)
@@ -100,11 +101,11 @@ namespace AudioManagement.BeatTracking
             if (source.isPlaying)
             {
                 int specificBeat = nextBeat;
-                // Moves forward through the list looking for a matching beatLocation. The nextBeat
-                // comparison can only match after the index wraps.
+                // Moves forward through the list, wrapping to its start, looking for a matching
+                // beatLocation. If none matches, the next beat is used.
                 while (beats[specificBeat].beatLocation != beat)
                 {
-                    specificBeat++;
+                    specificBeat = (specificBeat + 1) % beats.Count;
                     if (specificBeat == nextBeat)
                     {
                         return (AudioSettings.dspTime + SamplesToTime(beats[nextBeat].sample - source.timeSamples));
