@@ -255,9 +255,11 @@ namespace AudioManagement
                 // instead of at its scheduled time.
                 sources[currentSource].Stop();
                 if (currentlyPlaying.beatTracker != null)
+                {
                     currentlyPlaying.beatTracker.StopTracker();
-                if (currentlyPlaying.beatTracker != null && currentlyPlaying == playlist[currentClip])
-                    currentlyPlaying.beatTracker.StartTracker(sources[nextSource]);
+                    if (currentlyPlaying == playlist[currentClip])
+                        currentlyPlaying.beatTracker.StartTracker(sources[nextSource]);
+                }
                 sources[nextSource].PlayScheduled(AudioSettings.dspTime);
                 // currentClip already points at the track loaded on nextSource, so reading it here
                 // picks the track that is starting.
@@ -483,13 +485,12 @@ namespace AudioManagement
                 // The previous tracker stops here. The new track's tracker was already started by
                 // ScheduleNext when it was queued; a one-track list plays the same clip again, and
                 // its tracker goes on with the source that starts now.
-                if (currentlyPlaying.beatTracker != null && currentlyPlaying == playlist[currentClip])
+                if (currentlyPlaying.beatTracker != null)
                 {
-                    currentlyPlaying.beatTracker.source = sources[nextSource];
-                }
-                else if (currentlyPlaying.beatTracker != null)
-                {
-                    currentlyPlaying.beatTracker.StopTracker();
+                    if (currentlyPlaying == playlist[currentClip])
+                        currentlyPlaying.beatTracker.source = sources[nextSource];
+                    else
+                        currentlyPlaying.beatTracker.StopTracker();
                 }
                 currentlyPlaying = playlist[currentClip];
                 if (currentlyPlaying.beatTracker != null)
