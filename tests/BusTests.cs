@@ -121,10 +121,7 @@ public class BusTests : EngineTest
         {
             var m = Manager("SFX");
             Group(m, "Hit", "SFX", Clip("hit", 1));
-            var actor = new GameObject("Guard");
-            actor.transform.parent = m.transform;
-            actor.AddComponent<AudioSource>();
-            m.actors.Add(actor.AddComponent<ActorGroup>());
+            Actor(m, "Guard", "");
             var list = new GameObject("Theme");
             list.transform.parent = m.transform;
             list.AddComponent<AudioSource>();

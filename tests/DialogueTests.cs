@@ -13,18 +13,13 @@ public class DialogueTests : EngineTest
         Play(() =>
         {
             m = Manager("Voice");
-            var g = new GameObject("Alex");
-            g.transform.parent = m.transform;
-            g.AddComponent<AudioSource>();
-            var actor = g.AddComponent<ActorGroup>();
-            actor.Bus = "Voice";
+            var actor = Actor(m, "Alex", "Voice");
             actor.noOverlap = noOverlap;
             var line = actor.AddLine();
             line.lineName = "Pop";
             line.type = ActorGroup.LineGroup.groupType.single;
             actor.AddLineFile(line, "Clips/AlexPop");
             actor.singleLines[line.position].dialogue = "Pop goes the weasel";
-            m.actors.Add(actor);
             caption = new GameObject("Caption").AddComponent<DialogueOnClick>();
             caption.text = caption.gameObject.AddComponent<Text>();
             caption.actorName = "Alex";

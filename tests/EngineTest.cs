@@ -85,4 +85,15 @@ public abstract class EngineTest : IDisposable
         m.audioGroups.Add(group);
         return group;
     }
+
+    protected static ActorGroup Actor(AudioManager m, string name, string bus)
+    {
+        var g = new GameObject(name);
+        g.transform.parent = m.transform;
+        g.AddComponent<AudioSource>();
+        var actor = g.AddComponent<ActorGroup>();
+        actor.Bus = bus;
+        m.actors.Add(actor);
+        return actor;
+    }
 }

@@ -186,12 +186,7 @@ public class SetupTests : EngineTest
     {
         Play(() =>
         {
-            var m = Manager("Voice");
-            var actor = new GameObject("Alex");
-            actor.transform.parent = m.transform;
-            actor.AddComponent<AudioSource>();
-            var alex = actor.AddComponent<ActorGroup>();
-            alex.Bus = "Voice";
+            var alex = Actor(Manager("Voice"), "Alex", "Voice");
             var first = alex.AddLine();
             first.type = ActorGroup.LineGroup.groupType.single;
             alex.AddLineFile(first, "Clips/Pop");
@@ -200,7 +195,6 @@ public class SetupTests : EngineTest
             var gone = alex.AddLine();
             alex.MoveLineUp(gone);
             alex.RemoveLine(gone);
-            m.actors.Add(alex);
         });
         AudioManager.PlayDialogue("Alex", "Line_0", null);
         AudioManager.PlayDialogue("Alex", "Line_1", null);
