@@ -58,6 +58,7 @@ public class GameManager : MonoBehaviour
     public float fadeMult = 0.4f;
 
     private float Timer;//timer for fade
+    private Coroutine fadingIn;//the fade in, stopped when a fade out starts
 
     public string NextLevel;//next level
 
@@ -178,7 +179,7 @@ public class GameManager : MonoBehaviour
             //start our corroutine
             StartCoroutine(AnxietyRising());
 
-        StartCoroutine(FadeIn());
+        fadingIn = StartCoroutine(FadeIn());
     }
 
     public void Correct()
@@ -392,6 +393,9 @@ public class GameManager : MonoBehaviour
     /// <returns>Enumerator</returns>
     public IEnumerator FadeOut()
     {
+        //stop a fade in still running, or the two would hold the alpha where it is
+        StopCoroutine(fadingIn);
+
         //start fading out
         while (whiteFade.color.a < 1)
         {
@@ -429,8 +433,8 @@ public class GameManager : MonoBehaviour
             meter.SetAnxiety(Anxiety);
         }
 
-        //if we hit 100 then calculate the loss
-        if (Anxiety >= 100)
+        //if the rise itself hit 100 then calculate the loss (a wrong pick that got there started it already)
+        if (Anxiety == 100)
             StartCoroutine(Loss());
     }
 }

@@ -33,11 +33,12 @@ public class GuiManagerExample : MonoBehaviour {
 	void OnGUI () {
         GUI.Box (new Rect(10, 10, 100, 40), "Music Volume");
         // The slider reads the live bus volume rather than musicVolume, so changes made elsewhere
-        // show up here too.
-        musicVolume = GUI.HorizontalSlider (new Rect (20, 30, 80, 20), AudioManager.GetBusVolume("Music"), 0.0f, 1.0f);
+        // show up here too; a value moved this frame is drawn until Update sends it to the bus,
+        // or a later OnGUI pass would undo the move.
+        musicVolume = GUI.HorizontalSlider (new Rect (20, 30, 80, 20), mVol != musicVolume ? musicVolume : AudioManager.GetBusVolume("Music"), 0.0f, 1.0f);
 
         GUI.Box (new Rect(10, 60, 100, 40), "SFX Volume");
-        SFXVolume = GUI.HorizontalSlider (new Rect (20, 80, 80, 20), AudioManager.GetBusVolume("SFX"), 0.0f, 1.0f);
+        SFXVolume = GUI.HorizontalSlider (new Rect (20, 80, 80, 20), sVol != SFXVolume ? SFXVolume : AudioManager.GetBusVolume("SFX"), 0.0f, 1.0f);
 
         GUI.Box (new Rect(Screen.width-60, 10, 50, 100), string.Empty);
 

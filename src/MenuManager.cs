@@ -17,6 +17,7 @@ public class MenuManager : MonoBehaviour
     public Toggle musicT, SfxT;
     public Image whiteFade;
     public float fadeMult = 1;
+    Coroutine fadingIn;
 
     void Awake()
     {
@@ -48,7 +49,7 @@ public class MenuManager : MonoBehaviour
             AudioManager.UnmuteBus("Music", true);
         }
 
-        StartCoroutine(FadeIn());
+        fadingIn = StartCoroutine(FadeIn());
     }
 
     public void FadeMainOut() {
@@ -153,6 +154,8 @@ public class MenuManager : MonoBehaviour
     }
 
     public IEnumerator FadeOut(string name) {
+        // A fade-in still running would hold the alpha where it is.
+        StopCoroutine(fadingIn);
         whiteFade.gameObject.SetActive(true);
         while (whiteFade.color.a < 1) {
             float t = whiteFade.color.a;

@@ -19,7 +19,7 @@ public class VolumeGui : MonoBehaviour {
     
 	void OnGUI () {
         GUI.Box (new Rect(10, 10, 100, 40), "Music Volume");
-        musicVolume = GUI.HorizontalSlider (new Rect (20, 30, 80, 20), AudioManager.GetBusVolume("Music"), 0.0f, 1.0f);
+        musicVolume = GUI.HorizontalSlider (new Rect (20, 30, 80, 20), mVol != musicVolume ? musicVolume : AudioManager.GetBusVolume("Music"), 0.0f, 1.0f);
 	}
 
 	// Update is called once per frame

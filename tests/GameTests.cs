@@ -74,11 +74,11 @@ public class GameTests : EngineTest
     }
 
     [Fact]
-    public void Menu_play_sets_the_difficulty_fades_to_white_and_loads_the_game_and_Quit_quits()
+    public void Menu_play_sets_the_difficulty_fades_to_white_and_loads_the_game_even_during_the_fade_in_and_Quit_quits()
     {
         Scenes.Register();
         Host.Play("Menu");
-        Host.Wait(1.1f);
+        Host.Wait(0.5f);
         var menu = Find<MenuManager>("MenuManager");
         menu.diff.value = 2;
         Assert.Equal(GlobalVars.Difficulty.AxietyRush, GlobalVars.difficulty);
@@ -86,9 +86,9 @@ public class GameTests : EngineTest
         Assert.Equal(GlobalVars.Difficulty.Hard, GlobalVars.difficulty);
 
         menu.PlayStage("Game");
-        Host.Wait(0.5f);
+        Host.Wait(0.3f);
         Assert.Equal("Menu", SceneManager.GetActiveScene().name);
-        Host.Wait(0.6f);
+        Host.Wait(0.3f);
         Assert.Equal("Game", SceneManager.GetActiveScene().name);
         Assert.Equal(GlobalVars.Difficulty.Hard, Find<GameManager>("GameManager").difficulty);
 
@@ -136,10 +136,9 @@ public class GameTests : EngineTest
     }
 
     [Fact]
-    public void A_right_pick_waves_wins_fades_to_white_and_loads_the_next_level()
+    public void A_right_pick_waves_wins_fades_to_white_and_loads_the_next_level_even_during_the_fade_in()
     {
         var gm = Game();
-        Host.Wait(2.6f);
 
         Host.Click(gm.people.Single(p => p.isPerson).gameObject);
         Assert.Equal("Wave", gm.hand.state);
