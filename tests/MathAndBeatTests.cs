@@ -35,6 +35,9 @@ public class MathAndBeatTests : EngineTest
         Assert.Equal(new[] { 0, 500, 1000, 1500, 2000, 2500, 3000, 3500 }, beats.ConvertAll(b => b.sample));
         Assert.Equal(new[] { 1, 2, 3, 4, 1, 2, 1, 2 }, beats.ConvertAll(b => b.beatLocation));
         Assert.Equal(2, p.groups[1].measuresInGroup);
+
+        p.RemoveBeatGroup(p.groups[0]);
+        Assert.Equal((0, 8), (p.groups[0].startSample, p.groups[0].beatsInGroup));
     }
 
     /// <summary>A scene whose playlist plays the profile's clip alone at a pitch.</summary>
@@ -92,6 +95,8 @@ public class BeatAndWaveTests : EngineTest
         Assert.InRange(AudioManager.GetDistanceToBeat(), 0.8f, 1f);
         Assert.InRange(AudioManager.Instance.beatTracker.NextBeatStartTime() - AudioSettings.dspTime, 0.44, 0.5);
         Assert.InRange(AudioManager.Instance.beatTracker.NextSpecificBeatStartTime(3) - AudioSettings.dspTime, 0.44, 0.5);
+        Assert.InRange(AudioManager.Instance.beatTracker.NextMacroStartTime() - AudioSettings.dspTime, 0.94, 1);
+        Assert.InRange(AudioManager.Instance.beatTracker.NextSpecificBeatStartTime(1) - AudioSettings.dspTime, 0.94, 1);
         Host.Wait(0.22f);
         Assert.InRange(AudioManager.GetDistanceToBeat(), 0f, 0.2f);
         Host.Wait(0.6f);

@@ -60,15 +60,20 @@ namespace AudioManagement.BeatTracking
             if (source.isPlaying)
             {
                 int macroBeat = nextBeat;
-                // Scans forward for a macro beat with no wrap-around, so at least one macro beat
-                // must follow nextBeat in the list.
+                // Scans forward for a macro beat, wrapping to the start of the list; with none,
+                // the next beat is used.
                 while (beats[macroBeat].beatType != BeatTrackerProfile.Beat.BeatType.macro)
                 {
-                    macroBeat++;
+                    macroBeat = (macroBeat + 1) % beats.Count;
+                    if (macroBeat == nextBeat)
+                    {
+                        break;
+                    }
                 }
                 // Converts the sample distance to seconds and adds it to the DSP clock, so the
-                // result can be passed straight to PlayScheduled.
-                return (AudioSettings.dspTime + SamplesToTime(beats[macroBeat].sample - source.timeSamples));
+                // result can be passed straight to PlayScheduled. A beat found after the wrap is in
+                // the clip's next pass.
+                return (AudioSettings.dspTime + SamplesToTime(beats[macroBeat].sample - source.timeSamples + (macroBeat < nextBeat ? source.clip.samples : 0)));
             }
             else
             {
@@ -102,7 +107,8 @@ namespace AudioManagement.BeatTracking
             {
                 int specificBeat = nextBeat;
                 // Moves forward through the list, wrapping to its start, looking for a matching
-                // beatLocation. If none matches, the next beat is used.
+                // beatLocation. If none matches, the next beat is used. A beat found after the
+                // wrap is in the clip's next pass.
                 while (beats[specificBeat].beatLocation != beat)
                 {
                     specificBeat = (specificBeat + 1) % beats.Count;
@@ -111,7 +117,7 @@ namespace AudioManagement.BeatTracking
                         return (AudioSettings.dspTime + SamplesToTime(beats[nextBeat].sample - source.timeSamples));
                     }
                 }
-                return (AudioSettings.dspTime + SamplesToTime(beats[specificBeat].sample - source.timeSamples));
+                return (AudioSettings.dspTime + SamplesToTime(beats[specificBeat].sample - source.timeSamples + (specificBeat < nextBeat ? source.clip.samples : 0)));
             }
             else
             {
@@ -135,10 +141,11 @@ namespace AudioManagement.BeatTracking
             while (true)
             {
                 // StopCoroutine on this coroutine's own name does not end the current pass, so the
-                // lines below still run in this pass.
+                // pass ends here.
                 if (source == null || source.clip.name != clipName)
                 {
                     StopCoroutine("BeatTrack");
+                    yield break;
                 }
                 // Beats are only checked while the source is playing and past sample 0, so a
                 // source that is scheduled but has not started fires no beats.

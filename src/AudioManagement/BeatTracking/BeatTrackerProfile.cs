@@ -82,13 +82,14 @@ namespace AudioManagement.BeatTracking {
 		/// <param name="group">Group.</param>
 		public void RemoveBeatGroup(BeatGroup group) {
 			// Later groups are found by startSample compared with the removed group and
-			// recalculated in order, each from the one before it.
+			// recalculated in order, each from the one before it; a new first group starts where
+			// the removed one did.
 			groups.Remove(group);
 			for(int i = 0; i < groups.Count; i++) {
 				if(groups[i].startSample > group.startSample) {
-					// Needs i greater than 0; this holds as long as the first group has the lowest
-					// startSample.
-					if(groups[i-1].groupType == BeatGroup.GroupType.normal) {
+					if(i == 0) {
+						groups[i].startSample = group.startSample;
+					} else if(groups[i-1].groupType == BeatGroup.GroupType.normal) {
 						groups[i].startSample = (groups[i-1].beatsInGroup * bpmToSamples(groups[i-1].bpm)) + groups[i-1].startSample;
 					} else if(groups[i-1].groupType == BeatGroup.GroupType.cadenza) {
 						groups[i].startSample = groups[i-1].cadenzaEndSample;
