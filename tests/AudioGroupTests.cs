@@ -135,6 +135,10 @@ public class AudioGroupRuleTests : EngineTest
         AudioManager.ChangeAudioGroupPitch("Steps", 5, true);
         Host.Frame();
         Assert.Equal(0.5f, copies[1].sources[0].volume);
+        steps.instantiatedObject = false;
+        steps.volume = 0.7f;
+        Host.Frame();
+        Assert.Equal(0.7f, copies[1].volume);
         Assert.Equal(0.3f, AudioManager.GetAudioGroupSpatialBlend("Steps"));
         Assert.Equal(3f, AudioManager.GetAudioGroupPitch("Steps"));
         Assert.All(copies, c => Assert.Equal((3f, 0.3f), (c.sources[0].pitch, c.sources[0].spatialBlend)));

@@ -30,13 +30,10 @@ public class BusTests : EngineTest
         Assert.Empty(mix.availableSendBusses());
 
         AudioManager.ChangeBusVolume("Mix", 0.5f);
-        Host.Frame();
         Assert.Equal(0.25f, source.volume, 4);
         AudioManager.MuteBus("Mix");
-        Host.Frame();
         Assert.Equal(0f, source.volume);
         AudioManager.UnmuteBus("Mix");
-        Host.Frame();
         Assert.Equal(0.25f, source.volume, 4);
     }
 
@@ -108,7 +105,7 @@ public class BusTests : EngineTest
     }
 
     [Fact]
-    public void A_second_manager_hands_its_content_to_the_first_and_it_goes_when_its_scene_unloads()
+    public void A_second_manager_hands_its_content_to_the_first_and_it_goes_once_each_time_its_scene_unloads()
     {
         AudioManager first = null;
         Host.RegisterScene("Menu", () =>
@@ -132,6 +129,10 @@ public class BusTests : EngineTest
             m.playlists.Add(playlist);
         });
         Host.Play("Menu");
+        first.logEvents = true;
+        int removed = 0;
+        Application.LogCallback count = (text, stack, type) => { if (text.EndsWith("removed from manager.")) removed++; };
+        Application.logMessageReceived += count;
         UnityEngine.SceneManagement.SceneManager.LoadScene("Level");
         Host.Frames(2);
 
@@ -145,6 +146,13 @@ public class BusTests : EngineTest
         Host.Frames(2);
         Assert.False(first.soundGroups.ContainsKey("Hit") || first.actorNames.ContainsKey("Guard") || first.playlistNames.ContainsKey("Theme"));
         Assert.Empty(first.audioGroups);
+        foreach (var scene in new[] { "Level", "Menu" })
+        {
+            UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
+            Host.Frames(2);
+        }
+        Application.logMessageReceived -= count;
+        Assert.Equal(6, removed);
         Assert.Empty(errors);
     }
 }

@@ -20,6 +20,8 @@ public class DialogueTests : EngineTest
             line.type = ActorGroup.LineGroup.groupType.single;
             actor.AddLineFile(line, "Clips/AlexPop");
             actor.singleLines[line.position].dialogue = "Pop goes the weasel";
+            actor.singleLines[line.position].volume = 0.5f;
+            actor.AddLine();
             caption = new GameObject("Caption").AddComponent<DialogueOnClick>();
             caption.text = caption.gameObject.AddComponent<Text>();
             caption.actorName = "Alex";
@@ -36,7 +38,8 @@ public class DialogueTests : EngineTest
 
         Assert.Equal("Pop goes the weasel", caption.text.text);
         Assert.True(AudioManager.isDialogueActorPlaying("Alex"));
-        Assert.Equal("AlexPop", Assert.Single(m.actorBusses["Voice"]).sources[0].clip.name);
+        var source = Assert.Single(m.actorBusses["Voice"]).sources[0];
+        Assert.Equal(("AlexPop", 0.5f), (source.clip.name, source.volume));
         Host.Wait(2.1f);
         Assert.False(AudioManager.isDialogueActorPlaying("Alex"));
         Assert.Equal(string.Empty, caption.text.text);
@@ -79,16 +82,18 @@ public class DialogueTests : EngineTest
     }
 
     [Fact]
-    public void An_unknown_actor_or_line_gives_no_subtitle_and_logs_it_unless_missing_ones_are_ignored()
+    public void An_unknown_actor_or_line_or_a_line_with_no_clip_gives_no_subtitle_and_logs_it_unless_missing_ones_are_ignored()
     {
         Scene();
         Assert.Equal(string.Empty, AudioManager.PlayDialogue("Bob", "Pop", null));
         Assert.Equal(string.Empty, AudioManager.PlayDialogue("Alex", "Hello", null));
-        Assert.Equal(2, errors.Count);
+        Assert.Equal(string.Empty, AudioManager.PlayDialogue("Alex", 2, null));
+        Assert.Empty(m.actorBusses["Voice"]);
+        Assert.Equal(string.Empty, AudioManager.PlayDialogue("Alex", "Line_1", null));
+        Assert.Equal(4, errors.Count);
 
         m.ignoreMissing = true;
         AudioManager.PlayDialogue("Bob", "Pop", null);
-        Assert.Equal(2, errors.Count);
-        Assert.Empty(m.actorBusses["Voice"]);
+        Assert.Equal(4, errors.Count);
     }
 }

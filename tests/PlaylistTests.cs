@@ -87,6 +87,12 @@ public class PlaylistTests : EngineTest
         Host.Wait(1.1f);
         Assert.Equal("a", list.GetCurrentSongName());
 
+        AudioManager.SetPlaylistSongLoopByName("Radio", "b", true);
+        AudioManager.PlaylistPlayNext("Radio");
+        Host.Wait(1.5f);
+        Assert.Equal("b", list.GetCurrentSongName());
+        Assert.Single(list.sources, s => s.isPlaying);
+
         AudioManager.SetPlaylistSongLoopByName("Radio", "zzz", true);
         Assert.Empty(errors);
     }
@@ -111,6 +117,9 @@ public class PlaylistTests : EngineTest
         Assert.All(list.sources, s => Assert.Equal(0.3f, s.spatialBlend));
         AudioManager.ResetPlaylistPitch("Radio");
         Assert.Equal(1f, AudioManager.GetPlaylistPitch("Radio"));
+        AudioManager.GlidePlaylistToPitch("Radio", 0.5f);
+        Host.Wait(0.75f);
+        Assert.Equal(0.5f, AudioManager.GetPlaylistPitch("Radio"));
         AudioManager.MutePlaylist("Radio");
         Assert.True(Current().mute);
     }

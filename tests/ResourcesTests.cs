@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using AudioManagement;
 using UnityEngine;
@@ -6,7 +7,7 @@ using Xunit;
 public class ResourcesTests : EngineTest
 {
     [Fact]
-    public void A_manager_with_no_parameters_starts_with_AudioParams_and_its_enum_takes_a_state()
+    public void A_manager_with_no_parameters_starts_with_AudioParams_and_its_enum_takes_a_state_or_without_parameters_when_there_is_none()
     {
         Play(() => new GameObject("AudioManager").AddComponent<AudioManager>());
 
@@ -15,6 +16,31 @@ public class ResourcesTests : EngineTest
         Assert.Same(Resources.Load("AudioParams"), AudioManager.Instance.aParams);
         Assert.Equal("Slow", AudioManager.GetEnumParameter("ExampleEnum"));
         Assert.Equal(1, AudioManager.GetEnumParameterCurrentIndex("ExampleEnum"));
+
+        Host.Reset();
+        AudioManager.Instance = null;
+        string root = Resources.Root;
+        var empty = Directory.CreateTempSubdirectory();
+        Resources.Root = empty.FullName;
+        try
+        {
+            Play(() =>
+            {
+                var m = new GameObject("AudioManager").AddComponent<AudioManager>();
+                m.AddBus("SFX");
+                Group(m, "Pop", "SFX", Clip("pop", 1));
+            });
+        }
+        finally
+        {
+            Resources.Root = root;
+            empty.Delete();
+        }
+        AudioManager.PlaySound("Pop", null);
+
+        Assert.Null(AudioManager.Instance.aParams);
+        Assert.True(AudioManager.isAudioGroupPlaying("Pop"));
+        Assert.Equal(string.Empty, AudioManager.GetEnumParameter("ExampleEnum"));
         Assert.Empty(errors);
     }
 

@@ -107,7 +107,7 @@ public class SetupTests : EngineTest
     }
 
     [Fact]
-    public void Previews_play_in_stereo_and_stopping_a_playlist_preview_puts_its_order_back()
+    public void Previews_play_in_stereo_and_a_playlist_preview_puts_its_order_back_on_stop_or_on_Init()
     {
         var m = new GameObject("AudioManager").AddComponent<AudioManager>();
         m.AddAudioGroup();
@@ -127,6 +127,19 @@ public class SetupTests : EngineTest
         list.StopPlaylist();
         Assert.False(list.isPlaying());
         Assert.Equal(new[] { "Pop", "Ice", "Female", "Male" }, list.GetSongNamesInPlayingOrder());
+
+        Play(() => Manager("Music"));
+        var radio = new GameObject("Radio");
+        radio.AddComponent<AudioSource>();
+        radio.AddComponent<AudioSource>();
+        list = radio.AddComponent<Playlist>();
+        list.Bus = "Music";
+        list.SetManager(AudioManager.Instance);
+        list.AddSong(Resources.Load<AudioClip>("Clips/Pop"));
+        list.PlayInInspector();
+        list.LoadToManager();
+        Assert.Equal(new[] { "Pop" }, list.GetSongNamesInPlayingOrder());
+        Assert.True(list.initialized);
     }
 
     [Fact]

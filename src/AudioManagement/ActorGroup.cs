@@ -279,7 +279,7 @@ namespace AudioManagement
                 }
                 else
                 {
-                    if (currentGroup.clips[0].clip == string.Empty)
+                    if (currentGroup.clips.Count == 0 || currentGroup.clips[0].clip == string.Empty)
                     {
                         if (!manager.ignoreMissing)
                         {
@@ -328,6 +328,8 @@ namespace AudioManagement
                     Debug.Log(actorName + "(" + sources[0].clip.name + "): played");
                 }
             }
+            // Once more now that the source plays, so Volume() includes the clip's own factor.
+            AdjustVolume();
             return theLine;
         }
         /// <summary>
@@ -404,13 +406,14 @@ namespace AudioManagement
         }
 
         /// <summary>
-        /// Only an actor that is not under the manager is treated as a one-shot: it leaves the
-        /// playing list and, once no dialogue for this name is still playing, sends DialogueEnded
-        /// to endReceiver.
+        /// Stops listening for scene unloads. Only an actor that is not under the manager is treated
+        /// as a one-shot: it leaves the playing list and, once no dialogue for this name is still
+        /// playing, sends DialogueEnded to endReceiver.
         /// </summary>
         public override void OnDestroy()
         {
             base.OnDestroy();
+            SceneManager.sceneUnloaded -= LevelUnloaded;
 
             if (!underManager)
             {

@@ -296,12 +296,13 @@ namespace AudioManagement
         }
 
         /// <summary>
-        /// Fires the callback only in play mode, so destroying the object in the editor does not
-        /// trigger game logic.
+        /// Stops listening for scene unloads. Fires the callback only in play mode, so destroying
+        /// the object in the editor does not trigger game logic.
         /// </summary>
         public override void OnDestroy()
         {
             base.OnDestroy();
+            SceneManager.sceneUnloaded -= LevelUnloaded;
             if (Application.isPlaying)
             {
                 if (callBack != null)

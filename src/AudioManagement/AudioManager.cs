@@ -184,7 +184,8 @@ namespace AudioManagement
 				} else {
 					adjustedVolume = 0;
 				}
-				// Pushes the new level to every sound, playlist and actor on this bus.
+				// Pushes the new level to every sound, playlist and actor on this bus and on the
+				// buses that send into it.
 				Instance.UpdateBus (busName);
 			}
 		}
@@ -534,9 +535,10 @@ namespace AudioManagement
 					GetAudioParams ();
 				}
 
-				// This dereferences aParams. The AudioParams resource or an assigned asset must
-				// exist, or Awake throws here.
-				aParams.manager = this;
+				// With no asset assigned and none in Resources, the parameter calls answer empty.
+				if (aParams != null) {
+					aParams.manager = this;
+				}
 				ParameterRemoved ();
 
 				if (Application.isPlaying) {
@@ -544,7 +546,9 @@ namespace AudioManagement
 					if (MakeSingleton) {
 						DontDestroyOnLoad (gameObject);
 					}
-					aParams.Init ();
+					if (aParams != null) {
+						aParams.Init ();
+					}
 					StartCoroutine (MoveParams ());
 					// "_None" is the fallback bus for anything whose Bus is left empty. It is a
 					// blank Bus with full volume and no send.
@@ -718,7 +722,8 @@ namespace AudioManagement
 
 		/// <summary>
 		/// busName must be a key in both playingSounds and actorBusses, or the indexer throws.
-		/// Playlists are matched by name because they are not kept in per-bus lists.
+		/// Playlists are matched by name because they are not kept in per-bus lists. Buses that
+		/// send into this one are updated too.
 		/// </summary>
 		public void UpdateBus (string busName)
 		{
@@ -734,7 +739,11 @@ namespace AudioManagement
 			foreach (ActorGroup i in actorBusses[busName]) {
 				i.AdjustVolume ();
 			}
-
+			foreach (Bus i in Busses) {
+				if (i.sendBus == busses [busName]) {
+					UpdateBus (i.busName);
+				}
+			}
 		}
 
 		/// <summary>
@@ -1390,7 +1399,7 @@ namespace AudioManagement
 
 		public static string PlayDialogue(string actorName, int dialogueIndex, Transform transform, GameObject endReceiver = null) {
 			if (Instance.actorNames.ContainsKey (actorName)) {
-				if (dialogueIndex >= Instance.actorNames [actorName].indexPosition) {
+				if (dialogueIndex >= 0 && dialogueIndex < Instance.actorNames [actorName].lines.Count) {
 					ActorGroup temp = Instance.actorNames [actorName];
 					if (temp.Bus == string.Empty) {
 						temp.Bus = "_None";

@@ -121,12 +121,13 @@ namespace AudioManagement
         /// <summary>
         /// Fades from the current source volume toward Volume() as recomputed each frame. volume is
         /// set first so that Volume() already returns the target. Ignored while a stop-fade is
-        /// running.
+        /// running; a fade still running is replaced.
         /// </summary>
         public void StartFade(float setVolume, float time)
         {
             if (!stopped)
             {
+                StopCoroutine("FadeVolume");
                 foreach (AudioSource src in sources)
                 {
                     // Only the last source's volume is kept as the fade start.
@@ -159,12 +160,12 @@ namespace AudioManagement
 
         /// <summary>
         /// Glide length = sqrt(|pitch change|) × pitchGlide. Going from 1 to 2 with pitchGlide 5
-        /// takes 5 s, and 1 to 1.25 takes 2.5 s. A request for the current pitch or the current
-        /// target is ignored.
+        /// takes 5 s, and 1 to 1.25 takes 2.5 s. A request for the current pitch, or for the target
+        /// of a glide still running, is ignored.
         /// </summary>
         public void GlidePitch(float glideToPitch)
         {
-            if (glideToPitch != pitch && glideToPitch != toPitch)
+            if (glideToPitch != pitch && (!isGliding || glideToPitch != toPitch))
             {
                 if (isGliding)
                 {
@@ -368,7 +369,7 @@ namespace AudioManagement
         {
             if (Application.isPlaying)
             {
-                if (!(underManager && instantiatedObject))
+                if (!underManager)
                 {
                     if (!paused)
                     {
@@ -462,15 +463,15 @@ namespace AudioManagement
         }
         public void CheckParamEffects()
         {
-            if (volumeParamSet)
+            if (volumeParamSet && volumeParam != null)
             {
                 volumeParam.CheckParameter();
             }
-            if (pitchParamSet)
+            if (pitchParamSet && pitchParam != null)
             {
                 pitchParam.CheckParameter();
             }
-            if (spatialBlendParamSet)
+            if (spatialBlendParamSet && spatialBlendParam != null)
             {
                 spatialBlendParam.CheckParameter();
             }

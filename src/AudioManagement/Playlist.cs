@@ -54,7 +54,7 @@ namespace AudioManagement
                 // below drops that padding again.
                 if (playlistOrder.Count == playlist.Count || playlistOrder.Count + 1 == playlist.Count)
                 {
-                    for (int i = 0; i < playlist.Count; i++)
+                    for (int i = 0; i < playlistOrder.Count; i++)
                     {
                         if (playlistOrder[i] != null)
                             playlist[i] = playlistOrder[i];
@@ -274,6 +274,7 @@ namespace AudioManagement
                 }
                 SwitchSources();
                 AdvancePlaylist();
+                // A looping track schedules no follow-up, as in PlayFirst.
                 if (currentlyPlaying.loopClip == true)
                 {
                     isLooping = true;
@@ -283,9 +284,6 @@ namespace AudioManagement
                 {
                     ScheduleNext();
                 }
-                // ScheduleNext runs a second time here, even for looping clips, so a looping track
-                // still gets a follow-up scheduled on the other source.
-                ScheduleNext();
             }
         }
 
@@ -708,10 +706,11 @@ namespace AudioManagement
             return names.ToArray();
         }
 
-        //Remove the Playlist from the manager when it is destroyed
+        //Remove the Playlist from the manager when it is destroyed, and stop listening for scene unloads
         public override void OnDestroy()
         {
             base.OnDestroy();
+            SceneManager.sceneUnloaded -= LevelUnloaded;
             if (managerExists == true)
             {
                 manager.RemovePlaylist(this);
