@@ -156,12 +156,12 @@ public class EventTests : EngineTest
     }
 
     [Fact]
-    public void Loops_repeat_until_their_count_and_every_number_of_loops_skips_between_passes()
+    public void Loops_repeat_until_their_count_and_every_number_of_loops_waits_its_pre_loops_then_skips_between_passes()
     {
         var end = Part(AudioEventPart.EventType.LoopEnd);
         end.endLoopCondition = true;
         end.conditional = AudioEventPart.Conditional.LoopAmountReached;
-        end.value = 3;
+        end.value = 5;
         var every = Part(AudioEventPart.EventType.Conditional, "Ice");
         every.conditional = AudioEventPart.Conditional.EveryNumberOfLoops;
         every.value = 1;
@@ -171,8 +171,8 @@ public class EventTests : EngineTest
         AudioManager.CallEvent("Storm");
         Host.Wait(0.2f);
 
-        Assert.Equal(4, Playing("Pop"));
+        Assert.Equal(6, Playing("Pop"));
         Assert.Equal(2, Playing("Ice"));
-        Assert.Equal(3f, end.secondaryValue);
+        Assert.Equal(5f, end.secondaryValue);
     }
 }

@@ -39,6 +39,26 @@ public class ManagerTests : EngineTest
     }
 
     [Fact]
+    public void Parameters_that_share_a_name_are_logged_and_the_manager_still_starts()
+    {
+        Play(() =>
+        {
+            var m = Manager("SFX");
+            m.aParams.AddFloat();
+            m.aParams.AddFloat();
+            m.aParams.AddBool();
+            Group(m, "Hum", "SFX", Clip("hum", 1));
+        });
+
+        AudioManager.PlaySound("Hum", null);
+        AudioManager.SetBoolParameter("Audio Bool", true);
+
+        Assert.True(AudioManager.isAudioGroupPlaying("Hum"));
+        Assert.True(AudioManager.Instance.aParams.rtaBools["Audio Bool"].value);
+        Assert.Contains("Multiple AudioFloats", Assert.Single(errors));
+    }
+
+    [Fact]
     public void A_scene_bound_group_comes_back_with_its_scene_on_every_visit()
     {
         AudioManager first = null;

@@ -26,7 +26,7 @@ public class ParameterTests : EngineTest
     }
 
     [Fact]
-    public void A_float_changing_over_time_moves_at_its_rate_to_the_value_set()
+    public void A_float_changing_over_time_moves_at_its_rate_to_the_value_set_and_ramps_again_after_its_object_was_disabled()
     {
         Scene();
         AudioManager.SetFloatParameter("Wind", 4);
@@ -41,6 +41,16 @@ public class ParameterTests : EngineTest
         Assert.Equal(3.8f, AudioManager.GetFloatParameter("Wind"), 3);
         Host.Wait(1.5f);
         Assert.Equal(1f, AudioManager.GetFloatParameter("Wind"));
+
+        var wind = m.aParams.rtaFloats["Wind"];
+        Host.Wait(5);
+        AudioManager.SetFloatParameter("Wind", 3);
+        Host.Wait(0.5f);
+        wind.gameObject.SetActive(false);
+        wind.gameObject.SetActive(true);
+        AudioManager.SetFloatParameter("Wind", 4);
+        Host.Wait(1.6f);
+        Assert.Equal(4f, wind.value);
     }
 
     [Fact]

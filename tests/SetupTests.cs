@@ -48,9 +48,15 @@ public class SetupTests : EngineTest
         p.MoveStateDown(e, 0);
         p.MoveStateUp(e, 0);
         Assert.Equal(new[] { "Loud", "State 0" }, e.states);
+        e.statePos = 1;
         p.MoveStateDown(e, 1);
         p.RemoveEnumState(e, 1);
         Assert.Equal(new[] { "Loud" }, e.states);
+        Assert.Equal("Loud", e.state());
+        p.AddEnumState(e, "Soft");
+        e.statePos = 1;
+        p.RemoveEnumState(e, 0);
+        Assert.Equal("Soft", e.state());
         p.AddBool();
         p.AddFloat();
         Assert.True(p.ContainsEnum("Audio Enum") && p.ContainsBool("Audio Bool") && p.ContainsFloat("Audio Float"));

@@ -277,10 +277,9 @@ namespace AudioManagement
 					}
 
 				case AudioEventPart.Conditional.EveryNumberOfLoops:                                                             // Check if the loop amount occurs every x amount of loops
-					// Counting only happens while preLoop is nonzero. At zero this branch
-					// decrements preLoop and returns false, so after one zero check it goes
-					// negative and counting begins.
-					if(part.preLoop != 0)
+					// The first preLoop checks fail and count preLoop down; counting starts once
+					// it reaches zero.
+					if(part.preLoop <= 0)
 					{ 
 						if(part.value <= part.secondaryValue)
 						{ 

@@ -49,6 +49,12 @@ namespace AudioManagement
 
             foreach (AudioFloat audioFloat in aFloats)	                                                                                                    // For AudioFloats in AudioParameters list
             {
+                // As in PopulateDictionaries, the first of several parameters with one name wins;
+                // the same holds for the enum and bool loops below.
+                if (rtaFloats.ContainsKey(audioFloat.name))
+                {
+                    continue;
+                }
                 // Only floats that change over time are handed the manager through Init.
                 if (audioFloat.ChangeValueOverTime)
                 {
@@ -65,13 +71,14 @@ namespace AudioManagement
                 rtaFloat.transform.parent = parent.transform;
                 floatObj.name = audioFloat.name;
                 rtaFloat.hideFlags = HideFlags.HideInInspector;
-                // A duplicate float name is only logged by PopulateDictionaries, but here Add
-                // throws ArgumentException and aborts the rest of Init. The same holds for the
-                // enum and bool loops below.
                 rtaFloats.Add (audioFloat.name, rtaFloat);                                                                                                  // Add this new RTAudioFloat to the dictionary with the same key as the AudioFloat for quick referencing.	
             }
             foreach (AudioEnum audioEnum in aEnums)	                                                                                                        // For AudioEnums in AudioParameters list
             {
+                if (rtaEnums.ContainsKey(audioEnum.name))
+                {
+                    continue;
+                }
                 GameObject enumObj = new GameObject ();																										// Create a new GameObject for each RTAudioEnum that is created
                 RTAudioEnum rtaEnum = enumObj.AddComponent<RTAudioEnum> ();																					// Add a RTAudioEnum to the created object
                 rtaEnum.pName = audioEnum.name;
@@ -86,6 +93,10 @@ namespace AudioManagement
             }
             foreach (AudioBool audioBool in aBools)	                                                                                                        // For AudioBools in AudioParameters list
             {
+                if (rtaBools.ContainsKey(audioBool.name))
+                {
+                    continue;
+                }
                 GameObject boolObj = new GameObject ();																										// Create a new GameObject for each RTAudioBool that is created
                 RTAudioBool rtaBool = boolObj.AddComponent<RTAudioBool> ();																					// Add a RTAudioBool to the created object
                 rtaBool.pName = audioBool.name;
@@ -341,9 +352,17 @@ namespace AudioManagement
         /// <param name="pos">The position in the array of the state to removed. pos = 0 is the first position.</param>
         public void RemoveEnumState(AudioEnum aEnum, int pos)
         {
-            // statePos and startingState are not adjusted, so removing a state at or before them
-            // shifts or invalidates the current state.
+            // statePos and startingState keep their state when an earlier one goes, and move back
+            // one when theirs was the last.
             aEnum.states.RemoveAt (pos);
+            if (aEnum.statePos > 0 && (pos < aEnum.statePos || aEnum.statePos == aEnum.states.Count))
+            {
+                aEnum.statePos--;
+            }
+            if (aEnum.startingState > 0 && (pos < aEnum.startingState || aEnum.startingState == aEnum.states.Count))
+            {
+                aEnum.startingState--;
+            }
         }
 
         /// <summary>

@@ -78,6 +78,13 @@ namespace AudioManagement
         }
 
         /// <summary>
+        /// Disabling the object ends a running ramp, so the next value set starts a new one.
+        /// </summary>
+        void OnDisable() {
+            changing = false;
+        }
+
+        /// <summary>
         /// Coroutine which changes the value over a period of time.
         /// </summary>
         IEnumerator ChangeValue() {

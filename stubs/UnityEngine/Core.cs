@@ -64,8 +64,10 @@ namespace UnityEngine
         public bool activeInHierarchy { get { return active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
         public void SetActive(bool value)
         {
+            bool was = activeInHierarchy;
             active = value;
             if (value && activeInHierarchy) Host.AwakeTree(this);
+            else if (was && !value) Host.DisableTree(this);
         }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }

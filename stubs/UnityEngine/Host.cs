@@ -157,6 +157,15 @@ namespace UnityEngine
             foreach (Transform t in g.transform.children.ToList()) if (t.gameObject.active) AwakeTree(t.gameObject);
         }
 
+        /// <summary>An object that has just gone inactive, and its active children: their coroutines stop and their
+        /// awake scripts get OnDisable.</summary>
+        internal static void DisableTree(GameObject g)
+        {
+            foreach (var c in coroutines.Where(c => c.owner.go == g)) c.stopped = true;
+            foreach (var b in g.components.OfType<MonoBehaviour>().ToList()) if (b.awoken && !b.destroyed && Allowed(b)) Send(b, "OnDisable");
+            foreach (Transform t in g.transform.children.ToList()) if (t.gameObject.active) DisableTree(t.gameObject);
+        }
+
         static bool Allowed(MonoBehaviour b) { return Application.isPlaying || b.GetType().IsDefined(typeof(ExecuteInEditMode), true); }
         static bool Active(MonoBehaviour b) { return b.awoken && !b.destroyed && !b.go.destroyed && b.go.activeInHierarchy && Allowed(b); }
         static List<MonoBehaviour> Scripts() { return Live().SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList(); }
