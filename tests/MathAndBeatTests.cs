@@ -162,4 +162,28 @@ public class BeatAndWaveTests : EngineTest
         Assert.True(Green(4) > 0);
         Assert.Equal(Color.gray, tex.GetPixel(4, 0));
     }
+
+    [Fact]
+    public void PopulateWave_scales_to_the_peak_sample_summarises_a_new_clip_and_spreads_a_short_one_a_block_a_column()
+    {
+        var wave = new Waveform { width = 5, height = 100 };
+        int Green(Texture2D tex, int x) { int n = 0; for (int y = 0; y < 100; y++) if (tex.GetPixel(x, y).g == 1) n++; return n; }
+        AudioClip Clip(float level, int spikeAt)
+        {
+            var clip = AudioClip.Create("wave" + level, 1100, 1, 1000, false);
+            var data = new float[1100];
+            for (int i = 0; i < data.Length; i++) data[i] = i == spikeAt ? 1 : level;
+            clip.SetData(data, 0);
+            return clip;
+        }
+
+        wave.clip = Clip(0.1f, 50);
+        Assert.True(Green((Texture2D)wave.PopulateWave(), 0) > 90);
+        wave.clip = Clip(0.5f, -1);
+        Assert.Equal(51, Green((Texture2D)wave.PopulateWave(), 0));
+
+        wave.width = 12;
+        var tex = (Texture2D)wave.PopulateWave();
+        Assert.All(System.Linq.Enumerable.Range(0, 10), x => Assert.Equal(51, Green(tex, x)));
+    }
 }

@@ -19,8 +19,8 @@ namespace AudioManagement
         //our height of our texture
         public int height;
         /// <summary>
-        /// A change of height rebuilds the block summary. It starts at 0, so the first call with a
-        /// nonzero height always builds it.
+        /// A change of height rebuilds the block summary. It starts at 0, and a new clip sets it
+        /// back to 0, so the first call with a nonzero height always builds it.
         /// </summary>
         private int lastHeight;
 
@@ -91,6 +91,9 @@ namespace AudioManagement
 
                     //reset the max
                     max = 0;
+
+                    //and have the next PopulateWave summarise the new clip
+                    lastHeight = 0;
                 }
             }
         }
@@ -136,11 +139,6 @@ namespace AudioManagement
                 //sift through all of our samples
                 for (int i = 0; i < samples.Length; i--, i++)
                 {
-                    //if our sample is greater than our max
-                    if (samples[i] > max)
-                        //then set our max equal to our sample
-                        max = samples[i];
-
                     // Counts the samples actually summed, so a short final block is averaged over
                     // its real size.
                     int samplesAsked = 0;
@@ -151,6 +149,11 @@ namespace AudioManagement
                     //sift through 110 elements on our sample data,
                     for (int x = 0; x < 110 && i < samples.Length; i++, x++) 
                     {
+                        //if our sample is greater than our max
+                        if (samples[i] > max)
+                            //then set our max equal to our sample
+                            max = samples[i];
+
                         //add our sample to our average
                         average += Mathf.Abs(samples[i]);
                         //add to our asked
@@ -208,8 +211,9 @@ namespace AudioManagement
                 //clear our wave
                 wave.Clear();
 
-                //set our samples per point equal to our sample count divided by width
-                samplesPerPoint = Mathf.FloorToInt((float)(end - start) / width);
+                // Blocks per point, at least one, so a range with fewer blocks than the width
+                // draws one block a point and never takes an empty point.
+                samplesPerPoint = Math.Max(1, Mathf.FloorToInt((float)(end - start) / width));
                 // The fractional part of blocks-per-column is kept in tenths. Example: 1000 blocks
                 // over 300 columns gives 3 per point, and 0.333 becomes everySoMany 3.
                 samplesPer = ((float)(end - start) / width) - samplesPerPoint;
