@@ -296,9 +296,6 @@ namespace AudioManagement
                 AudioManager.Instance.actorNames[actorName].SetOrder(currentGroup.lastPlayed, currentGroup.orderedPlay, currentGroup);
             }
 
-            // Volume() reads currentType and the current clip, so this must come after the clip is
-            // chosen.
-            AdjustVolume();
             if (randomPitch)
             {
                 sources[0].pitch = RandomPitch();
@@ -328,7 +325,8 @@ namespace AudioManagement
                     Debug.Log(actorName + "(" + sources[0].clip.name + "): played");
                 }
             }
-            // Once more now that the source plays, so Volume() includes the clip's own factor.
+            // Volume() reads currentType and the current clip, and applies the clip's own factor
+            // only while the source plays, so this must come after the clip is chosen and played.
             AdjustVolume();
             return theLine;
         }
