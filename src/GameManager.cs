@@ -75,13 +75,13 @@ public class GameManager : MonoBehaviour
         difficulty = GlobalVars.difficulty;
 
         //get our random persons
-        int r = Random.Range(0, System.Enum.GetNames(typeof(Person.HairColor)).Length);
-        int r1 = Random.Range(0, System.Enum.GetNames(typeof(Person.HairType)).Length);
-        int r2 = Random.Range(0, System.Enum.GetNames(typeof(Person.DressType)).Length);
-        int r3 = Random.Range(0, System.Enum.GetNames(typeof(Person.Sex)).Length);
+        int hairColor = Random.Range(0, System.Enum.GetNames(typeof(Person.HairColor)).Length);
+        int hairType = Random.Range(0, System.Enum.GetNames(typeof(Person.HairType)).Length);
+        int dressType = Random.Range(0, System.Enum.GetNames(typeof(Person.DressType)).Length);
+        int sex = Random.Range(0, System.Enum.GetNames(typeof(Person.Sex)).Length);
 
         //init our string
-        string s = r.ToString() + r1.ToString() + r2.ToString() + r3.ToString();
+        string s = hairColor.ToString() + hairType.ToString() + dressType.ToString() + sex.ToString();
 
         // The loop retries until it finds an unused combination, so there must be more trait
         // combinations than locations or it never ends.
@@ -90,13 +90,13 @@ public class GameManager : MonoBehaviour
             do
             {
                 //get our random persons
-                r = Random.Range(0, System.Enum.GetNames(typeof(Person.HairColor)).Length);
-                r1 = Random.Range(0, System.Enum.GetNames(typeof(Person.HairType)).Length);
-                r2 = Random.Range(0, System.Enum.GetNames(typeof(Person.DressType)).Length);
-                r3 = Random.Range(0, System.Enum.GetNames(typeof(Person.Sex)).Length);
+                hairColor = Random.Range(0, System.Enum.GetNames(typeof(Person.HairColor)).Length);
+                hairType = Random.Range(0, System.Enum.GetNames(typeof(Person.HairType)).Length);
+                dressType = Random.Range(0, System.Enum.GetNames(typeof(Person.DressType)).Length);
+                sex = Random.Range(0, System.Enum.GetNames(typeof(Person.Sex)).Length);
 
                 //init our string
-                s = r.ToString() + r1.ToString() + r2.ToString() + r3.ToString();
+                s = hairColor.ToString() + hairType.ToString() + dressType.ToString() + sex.ToString();
             } while (usedPeople.Contains(s));
 
             usedPeople.Add(s);
@@ -106,10 +106,10 @@ public class GameManager : MonoBehaviour
             Person p = g.GetComponent<Person>();
 
             //set our parameters
-            p.hairColor = (Person.HairColor)r;
-            p.hairType = (Person.HairType)r1;
-            p.dressType = (Person.DressType)r2;
-            p.sex = (Person.Sex)r3;
+            p.hairColor = (Person.HairColor)hairColor;
+            p.hairType = (Person.HairType)hairType;
+            p.dressType = (Person.DressType)dressType;
+            p.sex = (Person.Sex)sex;
 
             //set the manager
             p.manager = this;
@@ -124,19 +124,19 @@ public class GameManager : MonoBehaviour
         //set this person as the accepted person
         people[rn].isPerson = true;
 
-        //are we on normal?
-        bool normal = false;
+        //are we on a hard difficulty?
+        bool hard = false;
         // Difficulty decides the wording of the trait names given to the hints.
         if(difficulty != GlobalVars.Difficulty.Easy)
         {
-            normal = true;
+            hard = true;
         }
 
         //get the person's feature
-        HairColor = people[rn].hairColorS(normal);
-        HairType = people[rn].hairTypeS(normal);
-        DressType = people[rn].dressTypeS(normal);
-        Sex = people[rn].sexS(normal);
+        HairColor = people[rn].hairColorS(hard);
+        HairType = people[rn].hairTypeS(hard);
+        DressType = people[rn].dressTypeS(hard);
+        Sex = people[rn].sexS(hard);
 
         //shuffle our people
         for (int i = 0; i < people.Count; i++)
@@ -276,10 +276,10 @@ public class GameManager : MonoBehaviour
         hinted[rand] = true;
 
         //determine if our hints should be normal or hard
-        bool Extra = false;
+        bool hard = false;
         if(difficulty != GlobalVars.Difficulty.Easy)
         {
-            Extra = true;
+            hard = true;
         }
 
         // The index picks the trait: 0 hair colour, 1 hair type, 2 dress, 3 sex. Random.Range with
@@ -288,28 +288,28 @@ public class GameManager : MonoBehaviour
         {
             case 0://hair color
                 // Range(1, 3) picks message 1 or 2, so HairColorM needs at least three entries.
-                if (Extra)
+                if (hard)
                     //return the complicated sentence
                     return string.Format(HairColorM[Random.Range(1, 3)].message, HairColor);
                 else
                     //return a simple sentence
                     return string.Format(HairColorM[Random.Range(0, 1)].message, HairColor);
             case 1://hair type
-                if (Extra)
+                if (hard)
                     //return the complicated sentence
                     return string.Format(HairTypeM[Random.Range(1, 3)].message, HairType);
                 else
                     //return a simple sentence
                     return string.Format(HairTypeM[Random.Range(0, 1)].message, HairType);
             case 2://dress type
-                if (Extra)
+                if (hard)
                     //return the complicated sentence
                     return string.Format(DressTypeM[Random.Range(1, 2)].message, DressType);
                 else
                     //return a simple sentence
                     return string.Format(DressTypeM[Random.Range(0, 1)].message, DressType);
             case 3://sex
-                if (Extra)
+                if (hard)
                     //return the complicated sentence
                     return string.Format(SexM[Random.Range(1, 2)].message, Sex);
                 else
@@ -336,13 +336,13 @@ public class GameManager : MonoBehaviour
         while(fade.color.a < 1)
         {
             //get our color from the image
-            float r = fade.color.a;
+            float alpha = fade.color.a;
 
             //increment up
-            r += fadeMult * Time.deltaTime;
+            alpha += fadeMult * Time.deltaTime;
 
             //set our new alpha
-            fade.color = new Color(0, 0, 0, r);
+            fade.color = new Color(0, 0, 0, alpha);
 
             //wait until next frame
             yield return new WaitForSeconds(0.01f);
@@ -352,13 +352,13 @@ public class GameManager : MonoBehaviour
         while (endText.color.a < 1)
         {
             //get our color from the text
-            float r = endText.color.a;
+            float alpha = endText.color.a;
 
             //increment up
-            r += fadeMult * Time.deltaTime;
+            alpha += fadeMult * Time.deltaTime;
 
             //set our new alpha
-            endText.color = new Color(1, 1, 1, r);
+            endText.color = new Color(1, 1, 1, alpha);
 
             //wait until next frame
             yield return new WaitForSeconds(0.01f);
@@ -374,13 +374,13 @@ public class GameManager : MonoBehaviour
         while (whiteFade.color.a > 0)
         {
             //get our color from the image
-            float r = whiteFade.color.a;
+            float alpha = whiteFade.color.a;
 
             //increment down
-            r -= fadeMult * Time.deltaTime;
+            alpha -= fadeMult * Time.deltaTime;
 
             //set our new alpha
-            whiteFade.color = new Color(1, 1, 1, r);
+            whiteFade.color = new Color(1, 1, 1, alpha);
 
             //wait until next frame
             yield return new WaitForSeconds(0.01f);
@@ -400,13 +400,13 @@ public class GameManager : MonoBehaviour
         while (whiteFade.color.a < 1)
         {
             //get our color from the image
-            float r = whiteFade.color.a;
+            float alpha = whiteFade.color.a;
 
             //increment up
-            r += fadeMult * Time.deltaTime;
+            alpha += fadeMult * Time.deltaTime;
 
             //set our new alpha
-            whiteFade.color = new Color(1, 1, 1, r);
+            whiteFade.color = new Color(1, 1, 1, alpha);
 
             //wait until next frame
             yield return new WaitForSeconds(0.01f);
