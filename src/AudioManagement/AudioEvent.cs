@@ -96,10 +96,9 @@ namespace AudioManagement
 			// An event with no parts finishes on its first step without yielding.
 			if(parts.Count != 0)                                                                                                                        // Check if there are parts in this event. If not just ignore this
 			{ 
-				int i = 0;
 				// The loop index is also rewritten by LoopEnd parts, so this for loop can revisit
 				// earlier parts.
-				for(i=0;i < parts.Count; i++)                                                                                                           // Cycle through every part in the event in sequence
+				for(int i=0;i < parts.Count; i++)                                                                                                       // Cycle through every part in the event in sequence
 				{ 
 					switch (parts[i].eventType)
 					{ 

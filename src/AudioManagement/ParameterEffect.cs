@@ -232,7 +232,6 @@ namespace AudioManagement
             float val = 0;
             // Replaces the curve object instead of editing it, so no keys from an earlier
             // parameter or property are kept.
-            this.curve = null;
             this.curve = new AnimationCurve();
             switch (property) {
                 case AudioPropertyType.Volume:

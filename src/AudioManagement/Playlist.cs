@@ -769,10 +769,8 @@ namespace AudioManagement
         {
             if (clipLocation + 1 < playlist.Count)
             {
-                PlaylistClip temp = new PlaylistClip();
-                PlaylistClip temp2 = new PlaylistClip();
-                temp = playlist[clipLocation];
-                temp2 = playlist[clipLocation + 1];
+                PlaylistClip temp = playlist[clipLocation];
+                PlaylistClip temp2 = playlist[clipLocation + 1];
                 playlist[clipLocation] = temp2;
                 playlist[clipLocation + 1] = temp;
             }

@@ -137,7 +137,7 @@ namespace AudioManagement
                 float average = 0;
 
                 //sift through all of our samples
-                for (int i = 0; i < samples.Length; i--, i++)
+                for (int i = 0; i < samples.Length;)
                 {
                     // Counts the samples actually summed, so a short final block is averaged over
                     // its real size.
@@ -294,8 +294,6 @@ namespace AudioManagement
 
                 //get our normalization
                 float normalization = max / (tempHigh / (height / 2));
-                tempAll = (float)tempHigh / (float)intMax;
-                tempAll *= max;
 
                 // height / 2 is integer division. Example: height 200, intMax 50, max 0.8 gives
                 // 100, then 0.5, then 1.6.
