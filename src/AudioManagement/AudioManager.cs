@@ -1595,7 +1595,7 @@ namespace AudioManagement
 		{
 			volume = Mathf.Clamp01 (volume);
 			if (Instance.playlistNames.ContainsKey (playlistName)) {
-				Instance.playlistNames [playlistName].volume = Mathf.Clamp01 (volume);
+				Instance.playlistNames [playlistName].volume = volume;
 			} else {
 				if (!Instance.ignoreMissing) {
 					Debug.LogError ("Playlist " + playlistName + " does not exist in current scene!");
@@ -1619,7 +1619,7 @@ namespace AudioManagement
 		{
 			blend = Mathf.Clamp01(blend);
 			if (Instance.playlistNames.ContainsKey (playlistName)) {
-				Instance.playlistNames [playlistName].SetSpatialBlend (Mathf.Clamp01 (blend));
+				Instance.playlistNames [playlistName].SetSpatialBlend (blend);
 			} else {
 				if (!Instance.ignoreMissing) {
 					Debug.LogError ("Playlist " + playlistName + " does not exist in current scene!");
@@ -1814,7 +1814,7 @@ namespace AudioManagement
 		public static void ChangeBusVolume (string busName, float volume, bool setPref = false) {
 			volume = Mathf.Clamp01 (volume);
 			if (Instance.busses.ContainsKey (busName)) {
-				Instance.busses [busName].busVolume = Mathf.Clamp01 (volume);
+				Instance.busses [busName].busVolume = volume;
 				Instance.busses [busName].AdjustVolume ();
 				if (setPref && Instance.createPlayerPrefs) {
 					PlayerPrefs.SetFloat (Instance.busses [busName].volumePref (), Instance.busses [busName].busVolume);
