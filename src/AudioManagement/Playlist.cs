@@ -399,16 +399,15 @@ namespace AudioManagement
         //Lets the current song loop forever until it is done playing
         public void SetCurrentSongLoop(bool loop)
         {
-            PlaylistClip currentClip;
+            PlaylistClip currentSong;
             if (currentlyPlaying != null)
             {
-                currentClip = currentlyPlaying;
+                currentSong = currentlyPlaying;
             }
             else
             {
-                // Before anything has played, the local currentClip stands for the next track to
-                // play, taken from the field of the same name.
-                currentClip = playlist[this.currentClip];
+                // Before anything has played, this is the next track to play.
+                currentSong = playlist[currentClip];
             }
             if (isPlaying())
             {
@@ -416,7 +415,7 @@ namespace AudioManagement
                 {
                     isLooping = true;
                     SetLoop(true);
-                    currentClip.loopClip = true;
+                    currentSong.loopClip = true;
                     // Turning looping on cancels the follow-up already scheduled on the other
                     // source. Turning it off schedules the follow-up again.
                     sources[nextSource].Stop();
@@ -429,7 +428,7 @@ namespace AudioManagement
                 {
                     isLooping = false;
                     SetLoop(false);
-                    currentClip.loopClip = false;
+                    currentSong.loopClip = false;
                     ScheduleNext();
                     if (manager.logEvents == true)
                     {
