@@ -240,7 +240,7 @@ namespace AudioManagement
                 case AudioPropertyType.Pitch:
                     val = aPitch;
                     break;
-            case AudioPropertyType.SpatialBlend:
+                case AudioPropertyType.SpatialBlend:
                     val = aBlend;
                     break;
             }

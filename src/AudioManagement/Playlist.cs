@@ -614,9 +614,9 @@ namespace AudioManagement
             if (currentClip == playlist.Count)
             {
                 currentClip = 0;
-                     // The name of the last clip in the pass is saved before shuffling, so the new
-                     // pass does not open with the same song.
-                     string lastClipName = playlist[playlist.Count - 1].clip.name;
+                // The name of the last clip in the pass is saved before shuffling, so the new
+                // pass does not open with the same song.
+                string lastClipName = playlist[playlist.Count - 1].clip.name;
                 if (shufflePlaylist == true)
                 {
                     Shuffle(playlist);
