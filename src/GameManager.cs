@@ -229,8 +229,11 @@ public class GameManager : MonoBehaviour
         // Each wrong pick adds 20, so from 0 the fifth miss reaches 100 and ends the game.
         meter.SetAnxiety(Anxiety);
         if (Anxiety >= 100)
-            //start our end coroutine
-            StartCoroutine(Loss());
+        {
+            //start our end coroutine, unless the Rush rise reached 100 during the wave and started it
+            if (Anxiety - 20 < 100)
+                StartCoroutine(Loss());
+        }
         else
         {
             //get our new Message
