@@ -18,6 +18,7 @@ public class MenuManager : MonoBehaviour
     public Image whiteFade;
     public float fadeMult = 1;
     Coroutine fadingIn;
+    Coroutine[] hiding = new Coroutine[4];
 
     void Awake()
     {
@@ -53,13 +54,14 @@ public class MenuManager : MonoBehaviour
     }
 
     public void FadeMainOut() {
-        StartCoroutine(SetInactive(0));
+        hiding[0] = StartCoroutine(SetInactive(0));
         for (int i = 0; i < main.Length; i++) {
             main[i].Play("Out");
         }
     }
 
     public void FadeMainIn() {
+        if (hiding[0] != null) StopCoroutine(hiding[0]);
         mainP.SetActive(true);
         for (int i = 0; i < main.Length; i++) {
             main[i].Play("In");
@@ -67,13 +69,14 @@ public class MenuManager : MonoBehaviour
     }
 
     public void FadePlayOut() {
-        StartCoroutine(SetInactive(1));
+        hiding[1] = StartCoroutine(SetInactive(1));
         for (int i = 0; i < play.Length; i++) {
             play[i].Play("Out");
         }
     }
 
     public void FadePlayIn() {
+        if (hiding[1] != null) StopCoroutine(hiding[1]);
         playP.SetActive(true);
         for (int i = 0; i < play.Length; i++) {
             play[i].Play("In");
@@ -81,13 +84,14 @@ public class MenuManager : MonoBehaviour
     }
 
     public void FadeOptionsOut() {
-        StartCoroutine(SetInactive(2));
+        hiding[2] = StartCoroutine(SetInactive(2));
         for (int i = 0; i < options.Length; i++) {
             options[i].Play("Out");
         }
     }
 
     public void FadeOptionsIn() {
+        if (hiding[2] != null) StopCoroutine(hiding[2]);
         optionsP.SetActive(true);
         for (int i = 0; i < options.Length; i++) {
             options[i].Play("In");
@@ -95,13 +99,14 @@ public class MenuManager : MonoBehaviour
     }
 
     public void FadeCreditsOut() {
-        StartCoroutine(SetInactive(3));
+        hiding[3] = StartCoroutine(SetInactive(3));
         for (int i = 0; i < credits.Length; i++) {
             credits[i].Play("Out");
         }
     }
 
     public void FadeCreditsIn() {
+        if (hiding[3] != null) StopCoroutine(hiding[3]);
         creditsP.SetActive(true);
         for (int i = 0; i < credits.Length; i++) {
             credits[i].Play("In");
@@ -125,8 +130,8 @@ public class MenuManager : MonoBehaviour
     }
 
     IEnumerator SetInactive(int i) {
-        // The 0.25 s delay lets the "Out" animations play before the panel is disabled; if the
-        // matching "In" runs within that window, this coroutine still hides the panel afterwards.
+        // The 0.25 s delay lets the "Out" animations play before the panel is disabled; the
+        // matching "In" stops this coroutine if it runs within that window.
         yield return new WaitForSeconds(0.25f);
         if (i == 0) {
             mainP.SetActive(false);
