@@ -101,6 +101,8 @@ public class BeatAndWaveTests : EngineTest
         Assert.InRange(AudioManager.GetDistanceToBeat(), 0f, 0.2f);
         Host.Wait(0.6f);
         Assert.Equal(0f, AudioManager.GetDistanceToBeat());
+        Assert.InRange(AudioManager.Instance.beatTracker.NextBeatStartTime() - AudioSettings.dspTime, 0.14, 0.18);
+        Assert.InRange(AudioManager.Instance.beatTracker.NextSpecificBeatStartTime(2) - AudioSettings.dspTime, 0.64, 0.68);
 
         Assert.Equal(2, macro);
         Assert.Equal(2, micro);

@@ -15,6 +15,15 @@ namespace AudioManagement.BeatTracking
         int lastBeat;
 
         /// <summary>
+        /// True once the last beat has passed: nextBeat is already 0, so every beat is in the
+        /// clip's next pass.
+        /// </summary>
+        bool PastLastBeat
+        {
+            get { return nextBeat == 0 && source.timeSamples > beats[beats.Count - 1].sample; }
+        }
+
+        /// <summary>
         /// Returns 0 exactly halfway between two beats and 1 on a beat. Example: beats at 1000 and
         /// 2000 with the playhead at 1250 give 0.25, then |0.25 - 0.5| * 2 = 0.5.
         /// </summary>
@@ -71,9 +80,9 @@ namespace AudioManagement.BeatTracking
                     }
                 }
                 // Converts the sample distance to seconds and adds it to the DSP clock, so the
-                // result can be passed straight to PlayScheduled. A beat found after the wrap is in
-                // the clip's next pass.
-                return (AudioSettings.dspTime + SamplesToTime(beats[macroBeat].sample - source.timeSamples + (macroBeat < nextBeat ? source.clip.samples : 0)));
+                // result can be passed straight to PlayScheduled. A beat found after the wrap, or
+                // after the last beat has passed, is in the clip's next pass.
+                return (AudioSettings.dspTime + SamplesToTime(beats[macroBeat].sample - source.timeSamples + (macroBeat < nextBeat || PastLastBeat ? source.clip.samples : 0)));
             }
             else
             {
@@ -89,7 +98,7 @@ namespace AudioManagement.BeatTracking
         {
             if (source.isPlaying)
             {
-                return (AudioSettings.dspTime + SamplesToTime(beats[nextBeat].sample - source.timeSamples));
+                return (AudioSettings.dspTime + SamplesToTime(beats[nextBeat].sample - source.timeSamples + (PastLastBeat ? source.clip.samples : 0)));
             }
             else
             {
@@ -108,16 +117,16 @@ namespace AudioManagement.BeatTracking
                 int specificBeat = nextBeat;
                 // Moves forward through the list, wrapping to its start, looking for a matching
                 // beatLocation. If none matches, the next beat is used. A beat found after the
-                // wrap is in the clip's next pass.
+                // wrap, or after the last beat has passed, is in the clip's next pass.
                 while (beats[specificBeat].beatLocation != beat)
                 {
                     specificBeat = (specificBeat + 1) % beats.Count;
                     if (specificBeat == nextBeat)
                     {
-                        return (AudioSettings.dspTime + SamplesToTime(beats[nextBeat].sample - source.timeSamples));
+                        return (AudioSettings.dspTime + SamplesToTime(beats[nextBeat].sample - source.timeSamples + (PastLastBeat ? source.clip.samples : 0)));
                     }
                 }
-                return (AudioSettings.dspTime + SamplesToTime(beats[specificBeat].sample - source.timeSamples + (specificBeat < nextBeat ? source.clip.samples : 0)));
+                return (AudioSettings.dspTime + SamplesToTime(beats[specificBeat].sample - source.timeSamples + (specificBeat < nextBeat || PastLastBeat ? source.clip.samples : 0)));
             }
             else
             {
