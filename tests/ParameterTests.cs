@@ -26,7 +26,7 @@ public class ParameterTests : EngineTest
     }
 
     [Fact]
-    public void A_float_changing_over_time_moves_at_its_rate_to_the_value_set_and_ramps_again_after_its_object_was_disabled()
+    public void A_float_changing_over_time_moves_at_its_rate_to_the_value_set_and_ramps_again_after_its_object_was_disabled_or_in_the_next_scenes_manager()
     {
         Scene();
         AudioManager.SetFloatParameter("Wind", 4);
@@ -51,6 +51,12 @@ public class ParameterTests : EngineTest
         AudioManager.SetFloatParameter("Wind", 4);
         Host.Wait(1.6f);
         Assert.Equal(4f, wind.value);
+
+        var p = m.aParams;
+        Play(() => new GameObject("AudioManager").AddComponent<AudioManager>().aParams = p);
+        AudioManager.SetFloatParameter("Wind", 8);
+        Host.Wait(2.1f);
+        Assert.Equal(8f, AudioManager.GetFloatParameter("Wind"));
     }
 
     [Fact]

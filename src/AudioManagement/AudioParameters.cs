@@ -38,14 +38,17 @@ namespace AudioManagement
         /// </summary>
         public void Init()
         {
-            // Init is expected to run once per play session. A second call adds another parent,
-            // and Dictionary.Add throws on names already in the runtime dictionaries.
+            // Init runs once per manager. A second call, from a manager in a later scene, adds
+            // another parent and replaces the runtime copies of the manager that came before.
             GameObject parent = new GameObject();
             parent.transform.parent = manager.transform;																									// Keep the skeleton clone parameters all nested under the AudioParameters GameObject for cleanliness
             parent.name = "AudioParameters";
             // Dictionaries are rebuilt before cloning so that the setters and getters used later
             // agree with the lists.
             PopulateDictionaries();																															// Call PopulateDictionaries() in case a bug or error has causes the dictionaries to not be initialised
+            rtaFloats.Clear();
+            rtaEnums.Clear();
+            rtaBools.Clear();
 
             foreach (AudioFloat audioFloat in aFloats)	                                                                                                    // For AudioFloats in AudioParameters list
             {
