@@ -123,7 +123,7 @@ namespace AudioManagement.BeatTracking
                     specificBeat = (specificBeat + 1) % beats.Count;
                     if (specificBeat == nextBeat)
                     {
-                        return (AudioSettings.dspTime + SamplesToTime(beats[nextBeat].sample - source.timeSamples + (PastLastBeat ? source.clip.samples : 0)));
+                        return NextBeatStartTime();
                     }
                 }
                 return (AudioSettings.dspTime + SamplesToTime(beats[specificBeat].sample - source.timeSamples + (specificBeat < nextBeat || PastLastBeat ? source.clip.samples : 0)));
