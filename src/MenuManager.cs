@@ -146,11 +146,11 @@ public class MenuManager : MonoBehaviour
 
     public IEnumerator FadeIn() {
         while (whiteFade.color.a > 0) {
-            float t = whiteFade.color.a;
+            float alpha = whiteFade.color.a;
             // Alpha drops by fadeMult per second of frame time, so with fadeMult 1 the fade lasts
             // about one second; alpha may end slightly below zero.
-            t -= fadeMult * Time.deltaTime;
-            whiteFade.color = new Color(1, 1, 1, t);
+            alpha -= fadeMult * Time.deltaTime;
+            whiteFade.color = new Color(1, 1, 1, alpha);
             yield return new WaitForSeconds(0.01f);
         }
 
@@ -163,9 +163,9 @@ public class MenuManager : MonoBehaviour
         StopCoroutine(fadingIn);
         whiteFade.gameObject.SetActive(true);
         while (whiteFade.color.a < 1) {
-            float t = whiteFade.color.a;
-            t += fadeMult * Time.deltaTime;
-            whiteFade.color = new Color(1, 1, 1, t);
+            float alpha = whiteFade.color.a;
+            alpha += fadeMult * Time.deltaTime;
+            whiteFade.color = new Color(1, 1, 1, alpha);
             yield return new WaitForSeconds(0.01f);
         }
 
