@@ -249,18 +249,18 @@ public class GameManager : MonoBehaviour
         //get our random index
         int rand = Random.Range(0, hinted.Length);
 
-        int h = 0;
+        int hintsGiven = 0;
 
         //sift through our array
         for(int i = 0; i < hinted.Length; i++)
         {
             //if our value is true add one 
             if (hinted[i])
-                h++;
+                hintsGiven++;
         }
 
-        //if h is equal to our length then
-        if (h == hinted.Length)
+        //if hintsGiven is equal to our length then
+        if (hintsGiven == hinted.Length)
             //there is not more messages return empty
             return string.Empty;
 
