@@ -38,11 +38,10 @@ namespace AudioManagement {
 			
 			set {
 				// Targets outside minValue to maxValue are clamped before the comparison.
-				float originalValue = value;
-				originalValue = Mathf.Clamp(originalValue, minValue, maxValue);
-				if(originalValue != _value) {
+				float newValue = Mathf.Clamp(value, minValue, maxValue);
+				if(newValue != _value) {
 					if(!ChangeValueOverTime)  {
-						_value = originalValue;
+						_value = newValue;
 						if(notifyPropertyChanged != null) {
 							notifyPropertyChanged(_value);
 						}
@@ -50,7 +49,7 @@ namespace AudioManagement {
 						// In play mode the value moves toward the target over time; in edit mode
 						// it jumps there without notifying.
 						if(Application.isPlaying) {
-							_toValue = originalValue;
+							_toValue = newValue;
 							// A single running change is enough, since it reads _toValue each
 							// frame; a new target just redirects it.
 							if(!changing) {
@@ -59,7 +58,7 @@ namespace AudioManagement {
 								changing = true;
 							}
 						} else if(!Application.isPlaying) {
-							_value = originalValue;
+							_value = newValue;
 						}
 					}
 				}

@@ -19,10 +19,9 @@ namespace AudioManagement
         public float value {
             get { return this._value; }
             set {
-                float val = value;
                 // Clamps before comparing, so setting a value beyond a bound that is already held
                 // raises no event.
-                val = Mathf.Clamp(val, this.minValue, this.maxValue);
+                float val = Mathf.Clamp(value, this.minValue, this.maxValue);
                 if (val != this._value) {
                     if (!ChangeValueOverTime) {
                         this._value = val;
