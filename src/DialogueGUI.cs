@@ -16,7 +16,7 @@ public class DialogueGUI : MonoBehaviour {
     }
 
     /// <summary>
-    /// Clears the caption box; nothing in this class calls it.
+    /// Clears the caption box; the dialogue actor sends it to this endReceiver when the line ends.
     /// </summary>
     public void DialogueEnded() {
         text = string.Empty;

@@ -17,7 +17,7 @@ public class DialogueOnClick : MonoBehaviour {
 	}
 
     /// <summary>
-    /// Clears the caption text; nothing in this class calls it.
+    /// Clears the caption text; the dialogue actor sends it to this endReceiver when the line ends.
     /// </summary>
     public void DialogueEnded() {
         text.text = string.Empty;
