@@ -79,10 +79,7 @@ namespace AudioManagement.BeatTracking
                         break;
                     }
                 }
-                // Converts the sample distance to seconds and adds it to the DSP clock, so the
-                // result can be passed straight to PlayScheduled. A beat found after the wrap, or
-                // after the last beat has passed, is in the clip's next pass.
-                return (AudioSettings.dspTime + SamplesToTime(beats[macroBeat].sample - source.timeSamples + (macroBeat < nextBeat || PastLastBeat ? source.clip.samples : 0)));
+                return BeatStartTime(macroBeat);
             }
             else
             {
@@ -98,7 +95,7 @@ namespace AudioManagement.BeatTracking
         {
             if (source.isPlaying)
             {
-                return (AudioSettings.dspTime + SamplesToTime(beats[nextBeat].sample - source.timeSamples + (PastLastBeat ? source.clip.samples : 0)));
+                return BeatStartTime(nextBeat);
             }
             else
             {
@@ -116,8 +113,7 @@ namespace AudioManagement.BeatTracking
             {
                 int specificBeat = nextBeat;
                 // Moves forward through the list, wrapping to its start, looking for a matching
-                // beatLocation. If none matches, the next beat is used. A beat found after the
-                // wrap, or after the last beat has passed, is in the clip's next pass.
+                // beatLocation. If none matches, the next beat is used.
                 while (beats[specificBeat].beatLocation != beat)
                 {
                     specificBeat = (specificBeat + 1) % beats.Count;
@@ -126,7 +122,7 @@ namespace AudioManagement.BeatTracking
                         return NextBeatStartTime();
                     }
                 }
-                return (AudioSettings.dspTime + SamplesToTime(beats[specificBeat].sample - source.timeSamples + (specificBeat < nextBeat || PastLastBeat ? source.clip.samples : 0)));
+                return BeatStartTime(specificBeat);
             }
             else
             {
@@ -136,6 +132,17 @@ namespace AudioManagement.BeatTracking
                 }
                 return 0;
             }
+        }
+
+        /// <summary>
+        /// Converts the sample distance to the beat at this index to seconds and adds it to the DSP
+        /// clock, so the result can be passed straight to PlayScheduled. A beat before nextBeat
+        /// (found after the wrap), or any beat once the last one has passed, is in the clip's next
+        /// pass.
+        /// </summary>
+        double BeatStartTime(int beat)
+        {
+            return (AudioSettings.dspTime + SamplesToTime(beats[beat].sample - source.timeSamples + (beat < nextBeat || PastLastBeat ? source.clip.samples : 0)));
         }
 
         public float SamplesToTime(int samples)
